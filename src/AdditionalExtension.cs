@@ -168,7 +168,7 @@ public static class AdditionalExtension
 	/// <summary>
 	/// return Vector3(point.x, y, point.z);
 	/// </summary>
-	public static Vector3 ToY(this Vector3 point, float y)
+	public static Vector3 ToY(this Vector3 point, float y = 0)
 	{
 		point.y = y;
 		return point;
@@ -180,6 +180,16 @@ public static class AdditionalExtension
 	{
 		point.z = z;
 		return point;
+	}
+	/// <summary>
+	/// Turns the vector about the Y axis, counter-clockwise seen from above (x right, z up) for a
+	/// positive angle; y is kept.
+	/// </summary>
+	public static Vector3 RotateFromY_Deg(this Vector3 v, float degrees)
+	{
+		float rad = degrees * Mathf.Deg2Rad;
+		float cos = Mathf.Cos(rad), sin = Mathf.Sin(rad);
+		return new Vector3(v.x * cos - v.z * sin, v.y, v.x * sin + v.z * cos);
 	}
 	public static Vector2 ToVectorXZ(this Vector3 point)
 	{

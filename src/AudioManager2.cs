@@ -280,6 +280,13 @@ public class AudioData
     public AudioRandomClips randomData;
 }
 
+public enum AudioType
+{
+    UI,
+    Music,
+    World
+}
+
 [System.Serializable]
 public class AudioList
 {

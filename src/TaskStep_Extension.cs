@@ -8,7 +8,7 @@ public static class TaskStep_Extension
     /// including an empty list, it runs finish_action and returns the count. Example: [done, done,
     /// pending] processes the third step and returns 2.
     /// </summary>
-    public static int Process(this List<TaskStep> list, UnityAction finish_action)
+    public static int Process(this List<TaskStep> list, UnityAction finish_action = null)
     {
         int num = 0;
         using (List<TaskStep>.Enumerator enumerator = list.GetEnumerator())
