@@ -25,12 +25,13 @@ public class TaskStep
             }
         }
 
+        bool wasComplete = complete;
         if (process_func != null)
         {
             process_func();
         }
 
-        if (complete && end_func != null)
+        if (!wasComplete && complete && end_func != null)
         {
             end_func();
         }
