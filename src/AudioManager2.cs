@@ -192,9 +192,7 @@ public class AudioManager2 : MonoBehaviour
         if (audio != null) 
         {
             audio.transform.position = pos;
-            // The parent argument only acts as a switch; the sound is placed under this manager's
-            // transform.
-            if (parent != null) { audio.transform.SetParent(transform); }
+            if (parent != null) { audio.transform.SetParent(parent); }
         }
         return audio;
 

@@ -142,9 +142,8 @@ public class AudioObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks a source only when this object can play the clip that other is playing. A match only
-    /// allows the pick; the source is then drawn at random from randomList. Returns null when other
-    /// has no active source or no clip matches.
+    /// Picks the source that plays the clip other is playing. Returns null when other has no active
+    /// source or no clip matches.
     /// </summary>
     public AudioSource Synchronize(AudioObject other)
     {
@@ -162,7 +161,7 @@ public class AudioObject : MonoBehaviour
                 {
                     if (randomSource.clip == activeAudioSource.clip)
                     {
-                        this.activeSource = this.randomList[UnityEngine.Random.Range(0, this.randomList.Count)];
+                        this.activeSource = randomSource;
                         return this.activeSource;
                     }
                 }

@@ -20,7 +20,7 @@ public class PlayAudio3D : MonoBehaviour
         {
             return;
         }
-        AudioTemplate audioTemplate = AudioManager2.main.PlayAudioInWorld(this.id, this.type, this.center.position, null);
+        AudioTemplate audioTemplate = AudioManager2.main.PlayAudioInWorld(this.id, this.type, this.center.position, this.parentForSound);
         if (audioTemplate != null)
         {
             audioTemplate.SetupMaxDistance(this.useSpecialRadius, this.radius);
