@@ -301,6 +301,7 @@ public class AudioObject : MonoBehaviour
     [HideInInspector]
     public AudioManager manager;
 
+    [SerializeField, HideInInspector]
     private bool freeSoundInited;
 
     private bool initedID;

@@ -286,8 +286,8 @@ public class Dog : Character_Base
                     {
                         ch.Hit(0.1f, currentTarget.center.position, currentTarget.center.position - transform.position);
                     }
-                    // While the target is still in reach the attack list restarts from chase.
-                    if (currentTarget.enabled && Vector3.Distance(transform.position, currentTarget.transform.position) < attackDistance)
+                    // Once the target is out of reach or gone the attack list restarts from chase.
+                    if (!(currentTarget.enabled && Vector3.Distance(transform.position, currentTarget.transform.position) < attackDistance))
                     {
                         attack.ResetAll();
                     }

@@ -321,6 +321,11 @@ public class Human : Character_Base
 
                 try_shot.Skip();
             }
+            else
+            {
+                // Out of range: run after the target.
+                try_shot.Skip();
+            }
         };
 
         // Run

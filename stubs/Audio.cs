@@ -27,11 +27,13 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		/// <summary>Raised at each start of playback (Play, or playOnAwake on enable), after the line is printed.</summary>
+		/// <summary>Raised at each start of playback (Play, or playOnAwake on enable); the line is printed at the frame's end.</summary>
 		public static event Action<AudioSource> played;
 
 		// Sources currently playing (paused ones included); stepped once a frame after Update.
 		static readonly List<AudioSource> active = new List<AudioSource>();
+		// Starts heard this frame: printed at the frame's end, where the game has placed the sound.
+		static readonly List<KeyValuePair<AudioSource, float>> started = new List<KeyValuePair<AudioSource, float>>();
 
 		public AudioClip clip;
 		public bool loop;
@@ -48,7 +50,8 @@ namespace UnityEngine
 		internal static void Hook()
 		{
 			EngineLoop.AfterUpdate += Step;
-			EngineLoop.OnReset += dt => active.Clear();
+			EngineLoop.EndOfFrame += Announce;
+			EngineLoop.OnReset += dt => { active.Clear(); started.Clear(); };
 		}
 
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
@@ -71,7 +74,7 @@ namespace UnityEngine
 			paused = false;
 			position = 0;
 			if (!active.Contains(this)) active.Add(this);
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[sound] {0} volume {1:0.00} at {2}", clip.name, volume, transform.position));
+			started.Add(new KeyValuePair<AudioSource, float>(this, volume));
 			played?.Invoke(this);
 		}
 
@@ -99,6 +102,16 @@ namespace UnityEngine
 		}
 
 		internal override void EngineDisable() { Stop(); }
+
+		static void Announce(float deltaTime)
+		{
+			foreach (var start in started)
+			{
+				AudioSource s = start.Key;
+				if (s) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[sound] {0} volume {1:0.00} at {2}", s.clip.name, start.Value, s.transform.position));
+			}
+			started.Clear();
+		}
 
 		// Time is scaled, as the game's own audio timers (AudioManager, AudioTemplate) count Time.deltaTime against it.
 		static void Step(float deltaTime)

@@ -321,6 +321,10 @@ namespace UnityEngine
 			{
 				Debug.LogException(e.InnerException);
 			}
+			catch (ArgumentException e)
+			{
+				Debug.LogException(e);
+			}
 			return true;
 		}
 	}

@@ -306,7 +306,7 @@ namespace UnityEngine
 				}
 				if (t1 < exit) exit = t1;
 			}
-			if (axis < 0 || enter < 0f || enter > exit) return false;
+			if (axis < 0 || enter <= 0f || enter > exit) return false;
 			t = enter;
 			normal[axis] = d[axis] > 0f ? -1f : 1f;
 			return true;

@@ -1,0 +1,126 @@
+// Builds the StartScene: StartScreen with its player figures, AudioManager with the click and music sounds, the buttons, DropdownSample and ClickDebug.
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	static void BuildStartScene()
+	{
+		// AudioManager: built inactive so its Awake finds the sounds already listed.
+		var audioRoot = new GameObject("AudioManager");
+		audioRoot.SetActive(false);
+		AudioManager audioManager = audioRoot.AddComponent<AudioManager>();
+
+		var click = new GameObject("click");
+		click.transform.SetParent(audioRoot.transform, false);
+		AudioSource clickSource = click.AddComponent<AudioSource>();
+		clickSource.clip = AudioClip.Create("click", 13230, 1, 44100, false);
+		clickSource.playOnAwake = false;
+		clickSource.volume = 0.8f;
+		AudioObject clickSound = click.AddComponent<AudioObject>();
+		clickSound.audioType = AudioObject.AudioType.Sound;
+		clickSound.collapse = true;
+		clickSound.collapseTime = 0.1f;
+		audioManager.sounds.Add(clickSound);
+
+		var musicA = new GameObject("music-a");
+		musicA.transform.SetParent(audioRoot.transform, false);
+		AudioSource musicASource = musicA.AddComponent<AudioSource>();
+		musicASource.clip = AudioClip.Create("music-a", 44100 * 30, 1, 44100, false);
+		musicASource.playOnAwake = false;
+		musicASource.loop = true;
+		musicASource.volume = 0.6f;
+		AudioObject musicASound = musicA.AddComponent<AudioObject>();
+		musicASound.audioType = AudioObject.AudioType.Music;
+		audioManager.sounds.Add(musicASound);
+
+		var musicB = new GameObject("music-b");
+		musicB.transform.SetParent(audioRoot.transform, false);
+		AudioSource musicBSource = musicB.AddComponent<AudioSource>();
+		musicBSource.clip = AudioClip.Create("music-b", 44100 * 30, 1, 44100, false);
+		musicBSource.playOnAwake = false;
+		musicBSource.loop = true;
+		musicBSource.volume = 0.6f;
+		AudioObject musicBSound = musicB.AddComponent<AudioObject>();
+		musicBSound.audioType = AudioObject.AudioType.Music;
+		audioManager.sounds.Add(musicBSound);
+		audioRoot.SetActive(true);
+
+		// The start screen with one figure per possible player; Start shows LevelManager.playersCount of them.
+		var startScreen = new GameObject("StartScreen");
+		StartScreen screen = startScreen.AddComponent<StartScreen>();
+		screen.players = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			screen.players[i] = Piece("PlayerFigure" + (i + 1), startScreen.transform, new Vector3(-3 + 2 * i, 0.9f, 0), new Vector3(0.6f, 1.8f, 0.6f));
+		}
+
+		// The buttons: the host clicks one with `send StartScreen AddPlayer` and `send AddPlayerButton Play`.
+		var canvas = new GameObject("Canvas", typeof(RectTransform));
+		string[] buttonNames = { "AddPlayerButton", "RemovePlayerButton", "StartButton", "ExitButton" };
+		for (int i = 0; i < buttonNames.Length; i++)
+		{
+			var button = new GameObject(buttonNames[i], typeof(RectTransform));
+			button.transform.SetParent(canvas.transform, false);
+			button.transform.localPosition = new Vector3(0, -60 * i, 0);
+			button.AddComponent<Selectable>();
+			button.AddComponent<PlayAudio>().soundID = "click";
+			button.AddComponent<TextMeshProUGUI>().text = buttonNames[i].Replace("Button", "");
+		}
+
+		// The AudioManager's other calls (music, a delayed click, a click at a point), wired as UI events the host fires
+		// with `send AudioEvents OnAnimationEvent <key>`.
+		var audioEvents = new GameObject("AudioEvents");
+		AnimationEventsListener audioListener = audioEvents.AddComponent<AnimationEventsListener>();
+		var musicAEvent = new String_Event { key = "music-a", actions = new UnityEvent() };
+		musicAEvent.actions.AddListener(() => AudioManager.PlayMusic("music-a"));
+		audioListener.events.Add(musicAEvent);
+		var musicBEvent = new String_Event { key = "music-b", actions = new UnityEvent() };
+		musicBEvent.actions.AddListener(() => AudioManager.PlayMusic("music-b"));
+		audioListener.events.Add(musicBEvent);
+		var stopMusicEvent = new String_Event { key = "stop-music", actions = new UnityEvent() };
+		stopMusicEvent.actions.AddListener(() => AudioManager.StopMusic());
+		audioListener.events.Add(stopMusicEvent);
+		var halfMusicEvent = new String_Event { key = "music-half", actions = new UnityEvent() };
+		halfMusicEvent.actions.AddListener(() => audioManager.MusicVolumeToPercent(0.5f, 1f));
+		audioListener.events.Add(halfMusicEvent);
+		var delayedClickEvent = new String_Event { key = "click-later", actions = new UnityEvent() };
+		delayedClickEvent.actions.AddListener(() => AudioManager.PlayAudio("click", 0.5f));
+		audioListener.events.Add(delayedClickEvent);
+		var pointClickEvent = new String_Event { key = "click-at", actions = new UnityEvent() };
+		pointClickEvent.actions.AddListener(() => AudioManager.PlayAudio("click", new Vector3(2, 0, 1)));
+		audioListener.events.Add(pointClickEvent);
+
+		// DropdownSample: its text and two dropdowns, the one with a placeholder starting with nothing chosen.
+		var dropdownRoot = new GameObject("DropdownSample", typeof(RectTransform));
+		var selectionText = new GameObject("SelectionText", typeof(RectTransform));
+		selectionText.transform.SetParent(dropdownRoot.transform, false);
+		TextMeshProUGUI selectionLabel = selectionText.AddComponent<TextMeshProUGUI>();
+		var plainDropdown = new GameObject("DropdownWithoutPlaceholder", typeof(RectTransform));
+		plainDropdown.transform.SetParent(dropdownRoot.transform, false);
+		TMP_Dropdown withoutPlaceholder = plainDropdown.AddComponent<TMP_Dropdown>();
+		var placeholderDropdown = new GameObject("DropdownWithPlaceholder", typeof(RectTransform));
+		placeholderDropdown.transform.SetParent(dropdownRoot.transform, false);
+		TMP_Dropdown withPlaceholder = placeholderDropdown.AddComponent<TMP_Dropdown>();
+		withPlaceholder.SetValueWithoutNotify(-1);
+		DropdownSample sample = dropdownRoot.AddComponent<DropdownSample>();
+		SetStartField(sample, "text", selectionLabel);
+		SetStartField(sample, "dropdownWithoutPlaceholder", withoutPlaceholder);
+		SetStartField(sample, "dropdownWithPlaceholder", withPlaceholder);
+
+		// ClickDebug logs the EventSystem's selection on each mouse release (action "Mouse0").
+		var eventSystem = new GameObject("EventSystem");
+		eventSystem.AddComponent<EventSystem>();
+		new GameObject("ClickDebug").AddComponent<ClickDebug>();
+	}
+
+	/// <summary>Sets a serialized private field, as the inspector does.</summary>
+	static void SetStartField(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}
