@@ -116,6 +116,7 @@ public static class Program
 		foreach (Character_Base character in go.GetComponents<Character_Base>())
 		{
 			text.Append(" health ").Append(character.health.ToString("0.00", CultureInfo.InvariantCulture)).Append(character.IsLife ? "" : " dead");
+			if (character is Player player && player.activeControl) text.Append(" in control");
 		}
 		foreach (Nicoplv.Characters.FaceAnimator face in go.GetComponents<Nicoplv.Characters.FaceAnimator>())
 		{
