@@ -1340,12 +1340,16 @@ public static class AdditionalExtension
 				repeating_times.Add(1);
 			}
 		}
+		float most_repeated = 0;
 		for (int i = 0; i < repeating_times.Count; i++)
 		{
 			if (repeating_times[i] > max_repeating_time)
+			{
 				max_repeating_time = repeating_times[i];
+				most_repeated = moda[i];
+			}
 		}
-		return max_repeating_time;
+		return most_repeated;
 	}
 	public static float ADV(this List<float> list)
 	{
@@ -1415,9 +1419,9 @@ public static class AdditionalExtension
 	public static float NormalizeAngleSigned180(this float angle)
 	{
 		while (angle > 180)
-			angle -= 180;
+			angle -= 360;
 		while (angle < -180)
-			angle += 180;
+			angle += 360;
 		return angle;
 	}
 	#endregion
@@ -1636,14 +1640,14 @@ public static class AdditionalExtension
 	}
 
 	/// <summary>
-	/// The point must lie left of the forward-left diagonal and right of the forward-right
+	/// The point must lie right of the forward-left diagonal and left of the forward-right
 	/// diagonal, which is the 90 degree sector centred on forward.
 	/// </summary>
 	public static bool IsForward_Angle45(this Vector3 forward, Vector3 vectorToPoint)
 	{
-		if (((new Vector3(-forward.z, 0, forward.x) + forward) * 0.5f).IsLeft(vectorToPoint))
+		if (((new Vector3(-forward.z, 0, forward.x) + forward) * 0.5f).IsRight(vectorToPoint))
 		{
-			if (((new Vector3(forward.z, 0, -forward.x) + forward) * 0.5f).IsRight(vectorToPoint))
+			if (((new Vector3(forward.z, 0, -forward.x) + forward) * 0.5f).IsLeft(vectorToPoint))
 			{
 				return true;
 			}

@@ -83,7 +83,7 @@ public class AudioObject : MonoBehaviour
                     return;
                 }
             }
-            else
+            else if (AudioManager.Instance != null && AudioManager.Instance.sounds.ContainsInstance(this))
             {
                 AudioManager.PlayAudio(this.ID, base.transform.position);
             }
