@@ -33,6 +33,11 @@ public class AnimalJobTests
         return player;
     }
 
+    static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual);
+    }
+
     static List<GameObject> Active(string name)
     {
         var list = new List<GameObject>();
@@ -387,18 +392,309 @@ public class AnimalJobTests
         PlaceP1(new Vector3(15, 0, -15));
         Until(() => !parrot.myNoise.gameObject.activeSelf, 1);
 
-        Transform cage = Game.Find("ParrotCage").transform;
-        Game.Find("Wall").transform.position = cage.position + new Vector3(0, 0, -1.5f);
-        cage.GetComponent<Rigidbody>().linearVelocity = new Vector3(0, 0, -0.4f);
-        Game.Seconds(3);
+        Transform cage = Game.Find("ParrotCage").transform, wall = Game.Find("Wall").transform;
+        Rigidbody body = cage.GetComponent<Rigidbody>();
+        wall.position = cage.position + new Vector3(0, 0, -0.85f);
+        body.linearVelocity = new Vector3(0, 0, -0.4f);
+        Game.Seconds(1);
+        Assert.Equal(Vector3.zero, body.linearVelocity);
         Assert.True(parrot.caged);
         Assert.Same(cage, tr.parent);
-        cage.GetComponent<Rigidbody>().linearVelocity = new Vector3(0, 0, -2);
+        wall.position += new Vector3(0, 0, -0.6f);
+        body.linearVelocity = new Vector3(0, 0, -2);
         Until(() => !parrot.caged, 1);
         Assert.Null(tr.parent);
         Assert.Equal(0, tr.position.y);
         var points = new List<Vector3>();
         foreach (Transform point in parrot.hiddenPoints) points.Add(point.position);
         Until(() => points.Contains(parrot.model.transform.position), 6);
+        Vector3 first = parrot.model.transform.position;
+        PlaceP1(tr.position + tr.forward * 4);
+        Until(() => parrot.myNoise.gameObject.activeSelf, 1);
+        PlaceP1(new Vector3(15, 0, -15));
+        Until(() => points.Contains(parrot.model.transform.position) && parrot.model.transform.position != first, 6);
+    }
+
+    [Fact]
+    public void Parrot_once_freed_ignores_alerts_while_it_runs_to_its_hiding_point()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Parrot parrot = Game.Find<Parrot>("Parrot");
+        NMA_Walker walker = parrot.walker;
+        Transform cage = Game.Find("ParrotCage").transform;
+        Game.Find("Wall").transform.position = cage.position + Vector3.back * 1.5f;
+        cage.GetComponent<Rigidbody>().linearVelocity = Vector3.back * 2;
+        Until(() => !parrot.caged, 1);
+        Vector3 target = walker.targetPoint;
+        Assert.Contains(parrot.hiddenPoints, p => p.position == target);
+        Game.Frames(10);
+        parrot.alertDetector.alertEvent.Invoke();
+        Game.Frames(2);
+        Assert.Equal(target, walker.targetPoint);
+        Until(() => parrot.model.transform.position == target, 6);
+    }
+
+    [Fact]
+    public void Job19_View_cone_alerts_once_per_entry_of_a_tagged_enabled_target_in_range_angle_and_sight()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Game.Find<Parrot>("Parrot").rotationAngle = 0;
+        AlertDetector detector = Game.Find<AlertDetector>("ParrotDetector");
+        detector.alertEvent.RemoveAllListeners();
+        int alerts = 0;
+        detector.alertEvent.AddListener(() => alerts++);
+        Mesh mesh = detector.meshfilter.mesh;
+        Assert.Equal(36, mesh.triangles.Length);
+        Assert.All(mesh.vertices, v => Assert.True(v.magnitude == 0 || Mathf.Abs(v.magnitude - 7) < 0.01f));
+
+        Transform tr = detector.transform;
+        Vector3 front = (tr.position + tr.forward * 4).ToY(0);
+        AlertTarget target = PlaceP1(front).GetComponent<AlertTarget>();
+        Action<Vector3, int, bool> check = (point, expected, seen) =>
+        {
+            PlaceP1(point);
+            Game.Seconds(0.6f);
+            Assert.Equal(expected, alerts);
+            Assert.Equal(seen, detector.CurrentTargets.Contains(target));
+        };
+        check(front, 1, true);
+        check(front, 1, true);
+        detector.repeatAlert = true;
+        Game.Seconds(1);
+        Assert.Equal(3, alerts);
+        detector.repeatAlert = false;
+
+        Transform wall = Game.Find("Wall").transform;
+        Vector3 wallHome = wall.position;
+        wall.position = tr.position + tr.forward * 2;
+        check(front, 3, false);
+        Assert.Contains(mesh.vertices, v => v.magnitude > 1 && v.magnitude < 3);
+        wall.position = wallHome;
+        check(front, 4, true);
+        check((tr.position - tr.forward * 4).ToY(0), 4, false);
+        check(front, 5, true);
+        check((tr.position + tr.forward * 7.5f).ToY(0), 5, false);
+        check(front, 6, true);
+        target.alertTag = "Cat";
+        check(front, 6, false);
+        target.alertTag = "Player";
+        check(front, 7, true);
+        target.enabled = false;
+        check(front, 7, false);
+    }
+
+    [Fact]
+    public void AlertDetector_fan_closes_a_remainder_angle_with_a_narrower_last_triangle()
+    {
+        Game.Load("House");
+        AlertDetector detector = Game.Find<AlertDetector>("ParrotDetector");
+        detector.angle = 95;
+        Game.Frames(1);
+        Vector3[] v = detector.meshfilter.mesh.vertices;
+        Assert.Equal(30, detector.meshfilter.mesh.triangles.Length);
+        Assert.Equal(47.5f, Vector3.Angle(Vector3.forward, v[1]), 1);
+        Assert.Equal(10, Vector3.Angle(v[1], v[2]), 1);
+        Assert.Equal(5, Vector3.Angle(v[28], v[29]), 1);
+        Assert.Equal(47.5f, Vector3.Angle(Vector3.forward, v[29]), 1);
+        Assert.Equal(95, Vector3.Angle(v[1], v[29]), 1);
+    }
+
+    [Fact]
+    public void Job20_A_fast_chair_hit_makes_a_pooled_noise_that_the_dog_hears_once()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        NoiseDetector ears = Game.Find<NoiseDetector>("DogNoiseDetector");
+        ears.alertEvent.RemoveAllListeners();
+        int heard = 0;
+        ears.alertEvent.AddListener(() => heard++);
+        Rigidbody chair = Game.Find<Rigidbody>("Chair");
+        Vector3 home = chair.position;
+        chair.transform.position = new Vector3(8, 0.5f, 9);
+        chair.linearVelocity = new Vector3(0, 0, 0.9f);
+        Game.Seconds(1);
+        Assert.Equal(Vector3.zero, chair.linearVelocity);
+        Assert.DoesNotContain("chair-hit", Game.sounds);
+        Assert.Empty(Active("ChairNoise(Clone)"));
+
+        chair.transform.position = home;
+        Game.Find("AnimationEvents").SendMessage("OnAnimationEvent", "push-chair");
+        Until(() => Game.sounds.Contains("chair-hit"), 3);
+        GameObject noise = Assert.Single(Active("ChairNoise(Clone)"));
+        Assert.Equal(9.75f, noise.transform.position.z, 2);
+        Assert.True(noise.transform.Find("NoiseFX").gameObject.activeSelf);
+        Game.Seconds(1.5f);
+        Assert.Equal(1, heard);
+        Assert.Contains(noise.GetComponent<NoiseSource>(), ears.CurrentTargets);
+        Until(() => !noise.activeSelf, 2);
+        Game.Seconds(0.6f);
+        Assert.Empty(ears.CurrentTargets);
+    }
+
+    [Fact]
+    public void NoiseDetector_hears_tagged_sources_within_radius_plus_maxDistance_once_per_entry()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Dog dog = Game.Find<Dog>("Dog");
+        dog.enabled = false;
+        dog.nmAgent.enabled = false;
+        NoiseDetector ears = Game.Find<NoiseDetector>("DogNoiseDetector");
+        ears.alertEvent.RemoveAllListeners();
+        int heard = 0;
+        ears.alertEvent.AddListener(() => heard++);
+        GameObject noise = Pooler.Instance.CreateEffect(Game.Find<DynamicObstacle>("Chair").noisePrefab.gameObject, Vector3.zero, null, 30);
+        NoiseSource source = noise.GetComponent<NoiseSource>();
+        Action<float, int> at = (distance, expected) =>
+        {
+            noise.transform.position = ears.transform.position + Vector3.left * distance;
+            Game.Seconds(0.6f);
+            Assert.Equal(expected, heard);
+        };
+        at(10 + 8 + 0.3f, 0);
+        at(10 + 8 - 0.3f, 1);
+        at(10, 1);
+        at(10 + 8 + 0.3f, 1);
+        Assert.Empty(ears.CurrentTargets);
+        at(10 + 8 - 0.3f, 2);
+        source.alertTag = "Dog";
+        at(19, 2);
+        at(5, 2);
+    }
+
+    [Fact]
+    public void Job21_Walker_reaches_its_point_pauses_counts_a_stuck_agent_as_arrived_and_turns()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Cat cat = Game.Find<Cat>("Cat");
+        cat.enabled = false;
+        Transform tr = cat.transform;
+        NMA_Walker walker = cat.GetComponent<NMA_Walker>();
+        Animator animator = cat.GetComponent<Animator>();
+        NavMeshAgent agent = cat.GetComponent<NavMeshAgent>();
+
+        Vector3 goal = tr.position + Vector3.right * 3;
+        walker.StartMovement(goal);
+        Assert.False(walker.DestinationIsReached());
+        Assert.True(animator.GetBool("movement"));
+        Assert.InRange(Until(walker.DestinationIsReached, 2), 0.9f, 1.05f);
+        Assert.True(Vector3.Distance(goal, tr.position) <= 0.25f);
+        Assert.False(animator.GetBool("movement"));
+        Assert.True(agent.isStopped);
+
+        walker.StartMovement(tr.position + Vector3.forward * 3);
+        Game.Frames(10);
+        walker.PauseMovement();
+        Vector3 paused = tr.position;
+        Game.Frames(30);
+        Assert.Equal(paused, tr.position);
+        Assert.False(walker.DestinationIsReached());
+
+        agent.speed = 0;
+        walker.StartMovement(tr.position + Vector3.forward * 3);
+        Assert.InRange(Until(walker.DestinationIsReached, 1), 0.1f, 0.15f);
+
+        walker.LookAtPoint(tr.position + new Vector3(1, 5, 0));
+        Near(Vector3.right, tr.forward);
+        walker.LookAtVector(new Vector3(0, 3, -1));
+        Near(Vector3.back, tr.forward);
+    }
+
+    [Fact]
+    public void NMA_Walker_counts_a_still_agent_as_stuck_only_with_checkStuck_and_not_while_paused()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Cat cat = Game.Find<Cat>("Cat");
+        cat.enabled = false;
+        NMA_Walker walker = cat.GetComponent<NMA_Walker>();
+        NavMeshAgent agent = cat.GetComponent<NavMeshAgent>();
+        agent.speed = 0;
+        walker.checkStuck = false;
+        walker.StartMovement(cat.transform.position + Vector3.left * 2);
+        Game.Seconds(1);
+        Assert.False(walker.DestinationIsReached());
+        walker.checkStuck = true;
+        agent.isStopped = true;
+        Game.Seconds(1);
+        Assert.False(walker.DestinationIsReached());
+        agent.isStopped = false;
+        Until(walker.DestinationIsReached, 0.2f);
+    }
+
+    [Fact]
+    public void Job22_IK_goals_follow_their_targets_each_pass_and_an_empty_list_disables_the_controller()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Human human = Game.Find<Human>("Human");
+        IK_Controller ik = human.ikController;
+        Animator animator = ik.animator;
+        Transform hips = Game.Find("HumanHips").transform, head = Game.Find("HumanHead").transform;
+        Assert.Equal(human.passiveGun.leftHandPoint.position, animator.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Equal(1, animator.GetIKPositionWeight(AvatarIKGoal.RightHand));
+
+        IKData left = ik.UpdateIKGoal(AvatarIKGoal.LeftHand, head, hips, 0.5f);
+        Assert.Null(ik.UpdateIKGoal(AvatarIKGoal.RightFoot, head, hips, 1));
+        Game.Frames(1);
+        Assert.Equal(head.position, animator.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Equal(hips.rotation, animator.GetIKRotation(AvatarIKGoal.LeftHand));
+        Assert.Equal(0.5f, animator.GetIKPositionWeight(AvatarIKGoal.LeftHand));
+        Assert.Equal(0, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot));
+
+        IKData foot = ik.AddIKGoal(AvatarIKGoal.LeftFoot, hips, null, 1);
+        Game.Frames(1);
+        Assert.Equal(hips.position, animator.GetIKPosition(AvatarIKGoal.LeftFoot));
+        Assert.Equal(1, animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
+        Assert.Equal(0, animator.GetIKRotationWeight(AvatarIKGoal.LeftFoot));
+        ik.RemoveIKGoal(foot);
+        Vector3 last = hips.position;
+        Game.Frames(10);
+        Assert.NotEqual(last, hips.position);
+        Assert.Equal(last, animator.GetIKPosition(AvatarIKGoal.LeftFoot));
+        Assert.True(ik.enabled);
+
+        ik.RemoveIKGoal(left);
+        ik.RemoveIKGoal(ik.UpdateIKGoal(AvatarIKGoal.RightHand, head, head, 1));
+        Assert.False(ik.enabled);
+        ik.enabled = true;
+        Game.Frames(1);
+        Assert.False(ik.enabled);
+        ik.AddIKGoal(foot);
+        Assert.True(ik.enabled);
+        Game.Frames(1);
+        Assert.Equal(hips.position, animator.GetIKPosition(AvatarIKGoal.LeftFoot));
+    }
+
+    [Fact]
+    public void Job23_Pool_reuses_freed_objects_grows_past_its_size_and_turns_effects_off_in_ticks()
+    {
+        Game.Load("House");
+        Game.Frames(1);
+        Pooler pooler = Game.Find<Pooler>("Pooler");
+        pooler.DefaultMaxSize = 2;
+        GameObject prefab = Game.Find("AnimalBloodFX");
+        PoolingObject a = pooler.GetObject(prefab), b = pooler.GetObject(prefab), c = pooler.GetObject(prefab);
+        Assert.Same(a.transform.parent, b.transform.parent);
+        Assert.NotSame(a.transform.parent, c.transform.parent);
+        Assert.StartsWith("Pool_AnimalBloodFX_", c.transform.parent.name);
+        b.gameObject.SetActive(false);
+        Assert.Same(b, pooler.GetObject(prefab));
+        Assert.True(b.gameObject.activeSelf);
+
+        Transform bone = Game.Find("CatHead").transform;
+        GameObject fx = pooler.CreateEffect(prefab, new Vector3(1, 2, 3), Quaternion.Euler(0, 90, 0), bone, 1);
+        Assert.Same(bone, fx.transform.parent);
+        Near(new Vector3(1, 2, 3), fx.transform.position);
+        Near(Vector3.right, fx.transform.forward);
+        ParticleSystem particles = fx.GetComponent<ParticleSystem>();
+        Assert.True(particles.isPlaying);
+        Assert.InRange(Until(() => !particles.isPlaying, 2), 0.9f, 1.25f);
+        Assert.True(fx.activeSelf);
+        Assert.InRange(Until(() => !fx.activeSelf, 1), 0.55f, 0.65f);
+        Assert.Same(c.transform.parent, fx.transform.parent);
     }
 }
