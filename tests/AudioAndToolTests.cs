@@ -305,7 +305,7 @@ public class AudioAndToolTests
     }
 
     [Fact]
-    public void AudioTemplate_fades_in_and_out_against_time_and_Fade_stops_after_fading()
+    public void Job26_AudioTemplate_fades_in_and_out_against_time_and_Fade_stops_after_fading()
     {
         Game.Load("House");
         Game.Frames(2);
