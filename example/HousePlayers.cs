@@ -153,8 +153,7 @@ public static partial class Scenes
 		var magnetMuzzle = Piece("MagnetMuzzle", magnetRoot.transform, new Vector3(0, 0, 0.4f));
 		var magnetRay = Piece("MagnetRay", magnetMuzzle.transform, Vector3.zero);
 		magnetRay.SetActive(false);
-		var magnetBeam = magnetRay.AddComponent<LineRenderer>();
-		magnetBeam.useWorldSpace = false;
+		magnetRay.AddComponent<LineRenderer>();
 		magnet.magnetRay = magnetRay.AddComponent<ParticleSystem>();
 		var magnetProcess = Piece("MagnetProcessFX", magnetObject.transform, Vector3.zero);
 		magnet.magnetProcessPS = magnetProcess.AddComponent<ParticleSystem>();
@@ -194,7 +193,6 @@ public static partial class Scenes
 		var laser = Piece("SpherizatorLaser", spherizatorMuzzle.transform, Vector3.zero);
 		laser.SetActive(false);
 		spherizator.laser = laser.AddComponent<LineRenderer>();
-		spherizator.laser.useWorldSpace = false;
 		var spherizatorProcess = Piece("SpherizatorProcessFX", spherizatorMuzzle.transform, Vector3.zero);
 		spherizator.spherizationProcessPS = spherizatorProcess.AddComponent<ParticleSystem>();
 		spherizator.spherizationProcessPS.playOnAwake = false;

@@ -211,7 +211,7 @@ public static partial class Scenes
 		lampOnSound.actions.AddListener(AudioManager2.PlayClick);
 		listener.events.Add(lampOnSound);
 		var pushChair = new String_Event { key = "push-chair", actions = new UnityEvent() };
-		pushChair.actions.AddListener(() => chairBody.AddForce(new Vector3(5, 0, 14).normalized * 12, ForceMode.VelocityChange));
+		pushChair.actions.AddListener(() => chairBody.AddForce(new Vector3(5, 0, 14).normalized * 12 * chairBody.mass, ForceMode.Impulse));
 		listener.events.Add(pushChair);
 		var floorCheck = new String_Event { key = "floor-check", actions = new UnityEvent() };
 		floorCheck.actions.AddListener(() => floorText.text = "Follower on Floor: " + floor.ContainsPoint(follower.transform.position) + ", ignoring zero: " + floor.ContainsPointIgnoreZero(follower.transform.position));

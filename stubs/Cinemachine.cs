@@ -73,8 +73,6 @@ namespace Unity.Cinemachine
 		[NonSerialized] Quaternion blendFromRotation;
 		[NonSerialized] float blendElapsed;
 
-		public CinemachineCamera ActiveVirtualCamera { get { return live; } }
-
 		// A brain that starts (or starts again) cuts to the active camera instead of blending.
 		internal override void EngineEnable()
 		{

@@ -101,14 +101,12 @@ namespace UnityEngine
 			StepCoroutines(true);
 			foreach (Object o in pendingDestroy.ToArray())
 			{
-				DestroyImmediateAny(o);
+				Object.DestroyImmediate(o);
 			}
 			pendingDestroy.Clear();
 			EndOfFrame?.Invoke(Time.deltaTime);
 			if (pendingScene != null) LoadSceneNow(pendingScene);
 		}
-
-		static void DestroyImmediateAny(Object o) { Object.DestroyImmediate(o); }
 
 		static void SendToRunning(string message)
 		{
@@ -291,7 +289,6 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 	}

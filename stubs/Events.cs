@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] internal List<Delegate> calls = new List<Delegate>();
 
-		public int GetListenerCount() { return calls.Count; }
 		public void RemoveAllListeners() { calls.Clear(); }
 
 		internal UnityEventBase CloneWith(Func<Object, Object> remap)
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke()
 		{
 			foreach (UnityAction call in calls.ToArray()) call();
@@ -45,7 +43,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);

@@ -7,8 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
@@ -18,7 +16,6 @@ namespace UnityEngine
 		readonly Transform m_transform;
 
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
@@ -50,8 +47,6 @@ namespace UnityEngine
 				return p == null ? !isAsset : p.gameObject.activeInHierarchy;
 			}
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -139,11 +134,9 @@ namespace UnityEngine
 
 		bool isAssetTree { get { return activeSelfRaw && (m_transform.parent == null ? isAsset : m_transform.parent.gameObject.isAssetTree); } }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
@@ -153,7 +146,7 @@ namespace UnityEngine
 					received |= Messages.Send(mb, methodName, value == null ? null : new[] { value });
 				}
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
@@ -182,19 +175,22 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public bool CompareTag(string t) { return owner.CompareTag(t); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
-		internal virtual bool enabledRaw { get { return true; } set { } }
+		/// <summary>Behaviours, colliders and renderers can be switched off; other components stay on.</summary>
+		[NonSerialized] internal bool enabledRaw = true;
+
+		internal void SetEnabled(bool value)
+		{
+			if (enabledRaw == value) return;
+			enabledRaw = value;
+			RefreshState();
+		}
 
 		/// <summary>True while the component runs: alive, enabled and on an object active in the hierarchy.</summary>
 		internal bool IsRunning { get { return !destroyed && owner.activeInHierarchy && enabledRaw; } }
@@ -243,20 +239,7 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-
-		internal override bool enabledRaw { get { return m_Enabled; } set { m_Enabled = value; } }
-
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set
-			{
-				if (m_Enabled == value) return;
-				m_Enabled = value;
-				RefreshState();
-			}
-		}
+		public bool enabled { get { return enabledRaw; } set { SetEnabled(value); } }
 
 		public bool isActiveAndEnabled { get { return IsRunning; } }
 	}
@@ -275,8 +258,6 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutine(routine); }
 		public void StopAllCoroutines() { EngineLoop.StopCoroutinesOf(this); }
-
-		public static void print(object message) { Debug.Log(message); }
 
 		internal override void EngineAwake() { Messages.Send(this, "Awake", null); }
 		internal override void EngineEnable() { Messages.Send(this, "OnEnable", null); }

@@ -40,7 +40,7 @@ namespace UnityEngine
 			if (!IsNull(obj)) EngineLoop.QueueDestroy(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
+		internal static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj)) return;
 			if (obj is GameObject go) go.DestroyNow();
@@ -120,7 +120,6 @@ namespace UnityEngine
 			map[source] = copy;
 			copy.activeSelfRaw = source.activeSelf;
 			copy.layer = source.layer;
-			copy.tag = source.tag;
 			Transform st = source.transform, ct = copy.transform;
 			map[st] = ct;
 			ct.localPosition = st.localPosition;
@@ -155,7 +154,7 @@ namespace UnityEngine
 					if (IsSerialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
 			}
-			if (from is Behaviour b) ((Behaviour)to).enabledRaw = b.enabledRaw;
+			if (from is Component c) ((Component)to).enabledRaw = c.enabledRaw;
 		}
 
 		static bool IsSerialized(FieldInfo f)

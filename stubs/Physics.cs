@@ -4,25 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse }
 
 	public abstract class Collider : Component
 	{
-		bool m_Enabled = true;
 		public bool isTrigger;
 
-		internal override bool enabledRaw { get { return m_Enabled; } set { m_Enabled = value; } }
-
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set
-			{
-				if (m_Enabled == value) return;
-				m_Enabled = value;
-				RefreshState();
-			}
-		}
+		public bool enabled { get { return enabledRaw; } set { SetEnabled(value); } }
 
 		/// <summary>The Rigidbody on this object or the nearest parent holding one.</summary>
 		public Rigidbody attachedRigidbody
@@ -112,7 +100,7 @@ namespace UnityEngine
 		float m_LinearDamping;
 		[NonSerialized] Vector3 m_Velocity;
 		// Forces wait for the next physics step, as in Unity.
-		[NonSerialized] Vector3 pendingForce, pendingAcceleration, pendingVelocityChange;
+		[NonSerialized] Vector3 pendingForce, pendingVelocityChange;
 
 		public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(value, 1e-7f); } }
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
@@ -125,13 +113,8 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			if (m_IsKinematic || !IsRunning) return;
-			switch (mode)
-			{
-				case ForceMode.Force: pendingForce += force; break;
-				case ForceMode.Acceleration: pendingAcceleration += force; break;
-				case ForceMode.Impulse: pendingVelocityChange += force / m_Mass; break;
-				case ForceMode.VelocityChange: pendingVelocityChange += force; break;
-			}
+			if (mode == ForceMode.Impulse) pendingVelocityChange += force / m_Mass;
+			else pendingForce += force;
 		}
 
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -142,14 +125,14 @@ namespace UnityEngine
 		/// <summary>Applies the waiting forces, then damping, to the velocity.</summary>
 		internal void Integrate(float dt)
 		{
-			Vector3 v = m_Velocity + pendingVelocityChange + (pendingForce / m_Mass + pendingAcceleration) * dt;
+			Vector3 v = m_Velocity + pendingVelocityChange + pendingForce / m_Mass * dt;
 			ClearForces();
 			m_Velocity = v * Mathf.Max(0f, 1f - dt * m_LinearDamping);
 		}
 
 		internal void ClearForces()
 		{
-			pendingForce = pendingAcceleration = pendingVelocityChange = Vector3.zero;
+			pendingForce = pendingVelocityChange = Vector3.zero;
 		}
 
 		internal override void EngineEnable() { Physics.bodies.Add(this); }
@@ -174,8 +157,6 @@ namespace UnityEngine
 		public Vector3 point { get { return m_Point; } }
 		public Vector3 normal { get { return m_Normal; } }
 		public float distance { get { return m_Distance; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -192,22 +173,18 @@ namespace UnityEngine
 	{
 		readonly Collider m_Collider;
 		readonly Rigidbody m_Rigidbody;
-		readonly Vector3 m_RelativeVelocity;
 		readonly ContactPoint[] m_Contacts;
 
-		internal Collision(Collider other, Rigidbody otherBody, Vector3 relativeVelocity, Vector3 point)
+		internal Collision(Collider other, Rigidbody otherBody, Vector3 point)
 		{
 			m_Collider = other;
 			m_Rigidbody = otherBody;
-			m_RelativeVelocity = relativeVelocity;
 			m_Contacts = new[] { new ContactPoint(point) };
 		}
 
 		public Collider collider { get { return m_Collider; } }
 		public GameObject gameObject { get { return m_Collider.gameObject; } }
 		public Rigidbody rigidbody { get { return m_Rigidbody; } }
-		/// <summary>The other side's velocity minus this side's, at impact.</summary>
-		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
 	}
 
@@ -397,10 +374,9 @@ namespace UnityEngine
 
 			Vector3 point = ContactPointOf(hitOwn, hitOther);
 			Rigidbody otherBody = hitOther.attachedRigidbody;
-			Vector3 otherV = otherBody != null && !otherBody.isKinematic ? otherBody.linearVelocity : Vector3.zero;
-			// Both sides see the impact speed; the body stops afterwards unless a handler set a new velocity.
-			SendMessage(hitOwn, "OnCollisionEnter", new Collision(hitOther, otherBody, otherV - v, point));
-			SendMessage(hitOther, "OnCollisionEnter", new Collision(hitOwn, body, v - otherV, point));
+			// Handlers still read the body's velocity at impact; it stops afterwards unless a handler set a new one.
+			SendMessage(hitOwn, "OnCollisionEnter", new Collision(hitOther, otherBody, point));
+			SendMessage(hitOther, "OnCollisionEnter", new Collision(hitOwn, body, point));
 			if (body.linearVelocity == v) body.linearVelocity = Vector3.zero;
 		}
 

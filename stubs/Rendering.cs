@@ -94,26 +94,13 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-
-		internal override bool enabledRaw { get { return m_Enabled; } set { m_Enabled = value; } }
-
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set
-			{
-				if (m_Enabled == value) return;
-				m_Enabled = value;
-				RefreshState();
-			}
-		}
+		public bool enabled { get { return enabledRaw; } set { SetEnabled(value); } }
 
 		/// <summary>World-space box around what is drawn, axis aligned.</summary>
 		public Bounds bounds { get { return WorldBounds(); } }
 
 		/// <summary>The MeshFilter's mesh bounds; without a mesh, a unit cube at the origin stands in for the placeholder art.</summary>
-		internal virtual Bounds WorldBounds()
+		Bounds WorldBounds()
 		{
 			MeshFilter filter = GetComponent<MeshFilter>();
 			Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
@@ -134,28 +121,6 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		[SerializeField] Vector3[] m_Positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
-		public bool useWorldSpace = true;
-
-		public int positionCount
-		{
-			get { return m_Positions.Length; }
-			set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-		}
-
-		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
-
-		/// <summary>The box around the line's points, in world space.</summary>
-		internal override Bounds WorldBounds()
-		{
-			if (m_Positions.Length == 0) return new Bounds(transform.position, Vector3.zero);
-			Bounds world = new Bounds(World(m_Positions[0]), Vector3.zero);
-			foreach (Vector3 p in m_Positions) world.Encapsulate(World(p));
-			return world;
-		}
-
-		Vector3 World(Vector3 p) { return useWorldSpace ? p : transform.TransformPoint(p); }
 	}
 
 	/// <summary>Editor drawing only: nothing is drawn here.</summary>

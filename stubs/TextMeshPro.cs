@@ -1,6 +1,5 @@
 // Stand-in for TextMeshPro (TMP_Text, TextMeshProUGUI, TMP_Dropdown), written from the game's callers.
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -20,19 +19,8 @@ namespace TMPro
 	{
 		[SerializeField] int m_Value;
 
-		public UnityEvent<int> onValueChanged = new UnityEvent<int>();
-
 		/// <summary>The chosen option's index; -1 means nothing chosen (a dropdown with a placeholder).</summary>
-		public int value
-		{
-			get { return m_Value; }
-			set
-			{
-				if (m_Value == value) return;
-				m_Value = value;
-				onValueChanged.Invoke(value);
-			}
-		}
+		public int value { get { return m_Value; } set { m_Value = value; } }
 
 		public void SetValueWithoutNotify(int input) { m_Value = input; }
 	}

@@ -15,10 +15,6 @@ namespace UnityEngine.UI
 {
 	public class Selectable : MonoBehaviour
 	{
-		[SerializeField] bool m_Interactable = true;
-
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
 		/// <summary>Makes this object the current EventSystem's selection.</summary>
 		public virtual void Select()
 		{

@@ -524,7 +524,7 @@ public class AnimalJobTests
         Until(() => Game.sounds.Contains("chair-hit"), 3);
         GameObject noise = Assert.Single(Active("ChairNoise(Clone)"));
         Assert.Equal(9.75f, noise.transform.position.z, 2);
-        Assert.True(noise.transform.Find("NoiseFX").gameObject.activeSelf);
+        Assert.NotNull(noise.GetComponentInChildren<ParticleSystem>());
         Game.Seconds(1.5f);
         Assert.Equal(1, heard);
         Assert.Contains(noise.GetComponent<NoiseSource>(), ears.CurrentTargets);
