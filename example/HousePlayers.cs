@@ -13,55 +13,16 @@ public static partial class Scenes
 		int hitMask = (1 << 0) | (1 << CharacterLayer);
 
 		// Effect prefabs: blood for the players, the bullet's decal and hit effect.
-		var bloodSplash = new GameObject("PlayerBloodSplash");
-		bloodSplash.SetActive(false);
-		var bloodSplashPS = bloodSplash.AddComponent<ParticleSystem>();
-		bloodSplashPS.loop = false;
-		bloodSplashPS.startLifetime = 1;
-		EngineLoop.MakeAsset(bloodSplash);
-		bloodSplash.SetActive(true);
-
-		var blood = new GameObject("PlayerBlood");
-		blood.SetActive(false);
-		var bloodPS = blood.AddComponent<ParticleSystem>();
-		bloodPS.loop = false;
-		bloodPS.startLifetime = 2;
-		EngineLoop.MakeAsset(blood);
-		blood.SetActive(true);
-
-		var decal = new GameObject("BulletDecal");
-		decal.SetActive(false);
+		GameObject bloodSplash = Effect("PlayerBloodSplash", 1);
+		GameObject blood = Effect("PlayerBlood", 2);
+		GameObject decal = Prefab("BulletDecal");
 		decal.transform.localScale = new Vector3(0.2f, 0.2f, 0.01f);
 		decal.AddComponent<MeshRenderer>();
 		EngineLoop.MakeAsset(decal);
-		decal.SetActive(true);
-
-		var bulletHit = new GameObject("BulletHitFX");
-		bulletHit.SetActive(false);
-		var bulletHitPS = bulletHit.AddComponent<ParticleSystem>();
-		bulletHitPS.loop = false;
-		bulletHitPS.startLifetime = 1;
-		EngineLoop.MakeAsset(bulletHit);
-		bulletHit.SetActive(true);
-
-		var bulletObject = new GameObject("AlienBullet");
-		bulletObject.SetActive(false);
-		bulletObject.transform.localScale = Vector3.one * 0.1f;
-		bulletObject.AddComponent<MeshRenderer>();
-		var bullet = bulletObject.AddComponent<Bullet>();
-		bullet.damage = 0.25f;
-		bullet.force = 5;
-		bullet.speed = 20;
-		bullet.maxLifeTimeSec = 3;
-		bullet.obstaclesLayer = hitMask;
-		bullet.decalPrefab = decal;
-		bullet.hitPrefab = bulletHit;
-		EngineLoop.MakeAsset(bulletObject);
-		bulletObject.SetActive(true);
+		Bullet bullet = BulletPrefab("AlienBullet", 3, hitMask, decal, Effect("BulletHitFX", 1));
 
 		// The cage the Spherizator puts a character in: a ball the magnet can push into a portal.
-		var cageObject = new GameObject("SphereCage");
-		cageObject.SetActive(false);
+		GameObject cageObject = Prefab("SphereCage");
 		cageObject.AddComponent<MeshRenderer>();
 		cageObject.AddComponent<SphereCollider>().radius = 0.5f;
 		var cageBody = cageObject.AddComponent<Rigidbody>();
@@ -69,7 +30,6 @@ public static partial class Scenes
 		var cage = cageObject.AddComponent<SphereCage>();
 		cage.lifeTimeSec = 10;
 		EngineLoop.MakeAsset(cageObject);
-		cageObject.SetActive(true);
 
 		// LevelManager and the variants, off until LevelManager.Start turns on the one whose count matches.
 		var levelObject = new GameObject("LevelManager");

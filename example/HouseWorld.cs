@@ -1,7 +1,6 @@
 // Builds the House's world: Pooler, AudioManager2 with its groups, the Floor, the portals, the help zone, the chair, the wall and the small helpers.
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 
 public static partial class Scenes
 {
@@ -14,17 +13,14 @@ public static partial class Scenes
 		audioRoot.SetActive(false);
 		AudioManager2 audioManager = audioRoot.AddComponent<AudioManager2>();
 
-		var uiTemplateRoot = new GameObject("UISoundTemplate");
-		uiTemplateRoot.SetActive(false);
+		GameObject uiTemplateRoot = Prefab("UISoundTemplate");
 		AudioTemplate uiTemplate = uiTemplateRoot.AddComponent<AudioTemplate>();
 		uiTemplate.audioSource = uiTemplateRoot.AddComponent<AudioSource>();
 		uiTemplate.audioSource.playOnAwake = false;
 		uiTemplate.audioType = AudioType.UI;
 		EngineLoop.MakeAsset(uiTemplateRoot);
-		uiTemplateRoot.SetActive(true);
 
-		var worldTemplateRoot = new GameObject("WorldSoundTemplate");
-		worldTemplateRoot.SetActive(false);
+		GameObject worldTemplateRoot = Prefab("WorldSoundTemplate");
 		AudioTemplate worldTemplate = worldTemplateRoot.AddComponent<AudioTemplate>();
 		worldTemplate.audioSource = worldTemplateRoot.AddComponent<AudioSource>();
 		worldTemplate.audioSource.playOnAwake = false;
@@ -32,10 +28,8 @@ public static partial class Scenes
 		worldTemplate.audioSource.rolloffMode = AudioRolloffMode.Linear;
 		worldTemplate.audioType = AudioType.World;
 		EngineLoop.MakeAsset(worldTemplateRoot);
-		worldTemplateRoot.SetActive(true);
 
-		var loopTemplateRoot = new GameObject("LoopSoundTemplate");
-		loopTemplateRoot.SetActive(false);
+		GameObject loopTemplateRoot = Prefab("LoopSoundTemplate");
 		AudioTemplate_Loop loopTemplate = loopTemplateRoot.AddComponent<AudioTemplate_Loop>();
 		loopTemplate.audioSource = loopTemplateRoot.AddComponent<AudioSource>();
 		loopTemplate.audioSource.playOnAwake = false;
@@ -46,17 +40,14 @@ public static partial class Scenes
 		loopTemplate.audioType = AudioType.World;
 		loopTemplate.fadeTimeSec = 0.5f;
 		EngineLoop.MakeAsset(loopTemplateRoot);
-		loopTemplateRoot.SetActive(true);
 
-		var musicTemplateRoot = new GameObject("MusicTemplate");
-		musicTemplateRoot.SetActive(false);
+		GameObject musicTemplateRoot = Prefab("MusicTemplate");
 		AudioTemplate musicTemplate = musicTemplateRoot.AddComponent<AudioTemplate>();
 		musicTemplate.audioSource = musicTemplateRoot.AddComponent<AudioSource>();
 		musicTemplate.audioSource.playOnAwake = false;
 		musicTemplate.audioType = AudioType.Music;
 		musicTemplate.fadeTimeSec = 1;
 		EngineLoop.MakeAsset(musicTemplateRoot);
-		musicTemplateRoot.SetActive(true);
 
 		// Random clip sets: the entry's id is its own clip's name, the clip played is drawn from the set.
 		var dogBarks = new GameObject("DogBarks");
@@ -142,8 +133,7 @@ public static partial class Scenes
 		help.AddComponent<PlayerHelp>().message = "Move with the stick. Hold Sprint to aim and Attack to shoot. Interact at a rack to take its weapon; Jump in a portal.";
 
 		// The chair: a loose body that makes a pooled noise and "chair-hit" when it hits something fast.
-		var noiseRoot = new GameObject("ChairNoise");
-		noiseRoot.SetActive(false);
+		GameObject noiseRoot = Prefab("ChairNoise");
 		NoiseSource noise = noiseRoot.AddComponent<NoiseSource>();
 		noise.alertTag = "Noise";
 		noise.radius = 10;
@@ -151,7 +141,6 @@ public static partial class Scenes
 		noise.noiseFX.AddComponent<ParticleSystem>();
 		noise.noiseFX.SetActive(false);
 		EngineLoop.MakeAsset(noiseRoot);
-		noiseRoot.SetActive(true);
 		GameObject chair = Piece("Chair", null, new Vector3(3, 0.5f, -4), new Vector3(1, 1, 1));
 		Rigidbody chairBody = chair.AddComponent<Rigidbody>();
 		chairBody.mass = 5;
@@ -201,24 +190,12 @@ public static partial class Scenes
 		// Animation events the host fires with `send AnimationEvents OnAnimationEvent <key>`; "lamp-on" has two entries.
 		var events = new GameObject("AnimationEvents");
 		AnimationEventsListener listener = events.AddComponent<AnimationEventsListener>();
-		var lampOff = new String_Event { key = "lamp-off", actions = new UnityEvent() };
-		lampOff.actions.AddListener(() => lamp.SetActive(false));
-		listener.events.Add(lampOff);
-		var lampOn = new String_Event { key = "lamp-on", actions = new UnityEvent() };
-		lampOn.actions.AddListener(() => lamp.SetActive(true));
-		listener.events.Add(lampOn);
-		var lampOnSound = new String_Event { key = "lamp-on", actions = new UnityEvent() };
-		lampOnSound.actions.AddListener(AudioManager2.PlayClick);
-		listener.events.Add(lampOnSound);
-		var pushChair = new String_Event { key = "push-chair", actions = new UnityEvent() };
-		pushChair.actions.AddListener(() => chairBody.AddForce(new Vector3(5, 0, 14).normalized * 12 * chairBody.mass, ForceMode.Impulse));
-		listener.events.Add(pushChair);
-		var floorCheck = new String_Event { key = "floor-check", actions = new UnityEvent() };
-		floorCheck.actions.AddListener(() => floorText.text = "Follower on Floor: " + floor.ContainsPoint(follower.transform.position) + ", ignoring zero: " + floor.ContainsPointIgnoreZero(follower.transform.position));
-		listener.events.Add(floorCheck);
-		var quiet = new String_Event { key = "volume-low", actions = new UnityEvent() };
-		quiet.actions.AddListener(() => audioManager.UpdateVolumeSettings(0.5f, 0.25f));
-		listener.events.Add(quiet);
+		AddEvent(listener, "lamp-off", () => lamp.SetActive(false));
+		AddEvent(listener, "lamp-on", () => lamp.SetActive(true));
+		AddEvent(listener, "lamp-on", AudioManager2.PlayClick);
+		AddEvent(listener, "push-chair", () => chairBody.AddForce(new Vector3(5, 0, 14).normalized * 12 * chairBody.mass, ForceMode.Impulse));
+		AddEvent(listener, "floor-check", () => floorText.text = "Follower on Floor: " + floor.ContainsPoint(follower.transform.position) + ", ignoring zero: " + floor.ContainsPointIgnoreZero(follower.transform.position));
+		AddEvent(listener, "volume-low", () => audioManager.UpdateVolumeSettings(0.5f, 0.25f));
 	}
 
 	/// <summary>An AudioManager2 entry: its id is the clip's name.</summary>

@@ -1,6 +1,7 @@
 // The scenes the game loads by name, built in code as a Unity scene would hold them. Art is a placeholder:
 // named boxes and spheres.
 using UnityEngine;
+using UnityEngine.Events;
 
 public static partial class Scenes
 {
@@ -26,6 +27,50 @@ public static partial class Scenes
 			if (found == null) found = go;
 		}
 		return found;
+	}
+
+	/// <summary>The root of a prefab, built inactive so that no Awake runs before EngineLoop.MakeAsset.</summary>
+	public static GameObject Prefab(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A pooled effect prefab: a particle system that plays once for its lifetime.</summary>
+	public static GameObject Effect(string name, float lifetime)
+	{
+		GameObject go = Prefab(name);
+		var particles = go.AddComponent<ParticleSystem>();
+		particles.loop = false;
+		particles.startLifetime = lifetime;
+		return EngineLoop.MakeAsset(go);
+	}
+
+	/// <summary>A bullet prefab for a Gun: it leaves the decal on what it hits, with the hit effect.</summary>
+	public static Bullet BulletPrefab(string name, float lifeTimeSec, int obstaclesLayer, GameObject decal, GameObject hit)
+	{
+		GameObject go = Prefab(name);
+		go.transform.localScale = Vector3.one * 0.1f;
+		go.AddComponent<MeshRenderer>();
+		var bullet = go.AddComponent<Bullet>();
+		bullet.damage = 0.25f;
+		bullet.force = 5;
+		bullet.speed = 20;
+		bullet.maxLifeTimeSec = lifeTimeSec;
+		bullet.obstaclesLayer = obstaclesLayer;
+		bullet.decalPrefab = decal;
+		bullet.hitPrefab = hit;
+		EngineLoop.MakeAsset(go);
+		return bullet;
+	}
+
+	/// <summary>An entry of an AnimationEventsListener: the action runs when an event with that key comes.</summary>
+	public static void AddEvent(AnimationEventsListener listener, string key, UnityAction action)
+	{
+		var entry = new String_Event { key = key, actions = new UnityEvent() };
+		entry.actions.AddListener(action);
+		listener.events.Add(entry);
 	}
 
 	/// <summary>A placeholder object: a named box (or, with a radius, a sphere) with a collider, or an empty

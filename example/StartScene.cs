@@ -2,7 +2,6 @@
 using System.Reflection;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -27,27 +26,19 @@ public static partial class Scenes
 		clickSound.collapseTime = 0.1f;
 		audioManager.sounds.Add(clickSound);
 
-		var musicA = new GameObject("music-a");
-		musicA.transform.SetParent(audioRoot.transform, false);
-		AudioSource musicASource = musicA.AddComponent<AudioSource>();
-		musicASource.clip = AudioClip.Create("music-a", 44100 * 30, 1, 44100, false);
-		musicASource.playOnAwake = false;
-		musicASource.loop = true;
-		musicASource.volume = 0.6f;
-		AudioObject musicASound = musicA.AddComponent<AudioObject>();
-		musicASound.audioType = AudioObject.AudioType.Music;
-		audioManager.sounds.Add(musicASound);
-
-		var musicB = new GameObject("music-b");
-		musicB.transform.SetParent(audioRoot.transform, false);
-		AudioSource musicBSource = musicB.AddComponent<AudioSource>();
-		musicBSource.clip = AudioClip.Create("music-b", 44100 * 30, 1, 44100, false);
-		musicBSource.playOnAwake = false;
-		musicBSource.loop = true;
-		musicBSource.volume = 0.6f;
-		AudioObject musicBSound = musicB.AddComponent<AudioObject>();
-		musicBSound.audioType = AudioObject.AudioType.Music;
-		audioManager.sounds.Add(musicBSound);
+		foreach (string track in new[] { "music-a", "music-b" })
+		{
+			var music = new GameObject(track);
+			music.transform.SetParent(audioRoot.transform, false);
+			AudioSource musicSource = music.AddComponent<AudioSource>();
+			musicSource.clip = AudioClip.Create(track, 44100 * 30, 1, 44100, false);
+			musicSource.playOnAwake = false;
+			musicSource.loop = true;
+			musicSource.volume = 0.6f;
+			AudioObject musicSound = music.AddComponent<AudioObject>();
+			musicSound.audioType = AudioObject.AudioType.Music;
+			audioManager.sounds.Add(musicSound);
+		}
 		audioRoot.SetActive(true);
 
 		// The start screen with one figure per possible player; Start shows LevelManager.playersCount of them.
@@ -76,24 +67,12 @@ public static partial class Scenes
 		// with `send AudioEvents OnAnimationEvent <key>`.
 		var audioEvents = new GameObject("AudioEvents");
 		AnimationEventsListener audioListener = audioEvents.AddComponent<AnimationEventsListener>();
-		var musicAEvent = new String_Event { key = "music-a", actions = new UnityEvent() };
-		musicAEvent.actions.AddListener(() => AudioManager.PlayMusic("music-a"));
-		audioListener.events.Add(musicAEvent);
-		var musicBEvent = new String_Event { key = "music-b", actions = new UnityEvent() };
-		musicBEvent.actions.AddListener(() => AudioManager.PlayMusic("music-b"));
-		audioListener.events.Add(musicBEvent);
-		var stopMusicEvent = new String_Event { key = "stop-music", actions = new UnityEvent() };
-		stopMusicEvent.actions.AddListener(() => AudioManager.StopMusic());
-		audioListener.events.Add(stopMusicEvent);
-		var halfMusicEvent = new String_Event { key = "music-half", actions = new UnityEvent() };
-		halfMusicEvent.actions.AddListener(() => audioManager.MusicVolumeToPercent(0.5f, 1f));
-		audioListener.events.Add(halfMusicEvent);
-		var delayedClickEvent = new String_Event { key = "click-later", actions = new UnityEvent() };
-		delayedClickEvent.actions.AddListener(() => AudioManager.PlayAudio("click", 0.5f));
-		audioListener.events.Add(delayedClickEvent);
-		var pointClickEvent = new String_Event { key = "click-at", actions = new UnityEvent() };
-		pointClickEvent.actions.AddListener(() => AudioManager.PlayAudio("click", new Vector3(2, 0, 1)));
-		audioListener.events.Add(pointClickEvent);
+		AddEvent(audioListener, "music-a", () => AudioManager.PlayMusic("music-a"));
+		AddEvent(audioListener, "music-b", () => AudioManager.PlayMusic("music-b"));
+		AddEvent(audioListener, "stop-music", () => AudioManager.StopMusic());
+		AddEvent(audioListener, "music-half", () => audioManager.MusicVolumeToPercent(0.5f, 1f));
+		AddEvent(audioListener, "click-later", () => AudioManager.PlayAudio("click", 0.5f));
+		AddEvent(audioListener, "click-at", () => AudioManager.PlayAudio("click", new Vector3(2, 0, 1)));
 
 		// DropdownSample: its text and two dropdowns, the one with a placeholder starting with nothing chosen.
 		var dropdownRoot = new GameObject("DropdownSample", typeof(RectTransform));

@@ -38,11 +38,12 @@ namespace UnityEngine
 			return list;
 		}
 
-		/// <summary>Turns a built object into a prefab asset: never active in the scene, only copied by Instantiate.</summary>
+		/// <summary>Turns an object built inactive into a prefab asset: active in itself, so that its copies are, but
+		/// never in the scene, so none of its own messages run.</summary>
 		public static GameObject MakeAsset(GameObject go)
 		{
 			go.isAsset = true;
-			go.RefreshState();
+			go.SetActive(true);
 			return go;
 		}
 
