@@ -48,34 +48,21 @@ namespace UnityEngine
 			else obj.destroyed = true;
 		}
 
+		/// <summary>A copy at the original's world pose.</summary>
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return Clone(original, null, false, null);
+			return Clone(original, null);
 		}
 
+		/// <summary>A copy under the parent, keeping the original's local pose.</summary>
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return Clone(original, parent, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-		{
-			return Clone(original, parent, instantiateInWorldSpace, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return Clone(original, null, true, Tuple.Create(position, rotation));
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return Clone(original, parent, true, Tuple.Create(position, rotation));
+			return Clone(original, parent);
 		}
 
 		// ---- cloning ----
 
-		static T Clone<T>(T original, Transform parent, bool worldStays, Tuple<Vector3, Quaternion> pose) where T : Object
+		static T Clone<T>(T original, Transform parent) where T : Object
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
@@ -94,21 +81,14 @@ namespace UnityEngine
 
 			Transform t = copyRoot.transform;
 			Transform src = sourceRoot.transform;
-			if (pose != null)
-			{
-				t.SetParentRaw(parent);
-				t.position = pose.Item1;
-				t.rotation = pose.Item2;
-			}
-			else if (parent != null && !worldStays)
+			if (parent != null)
 			{
 				t.SetParentRaw(parent);
 			}
 			else
 			{
-				Vector3 p = src.position; Quaternion r = src.rotation;
-				t.SetParentRaw(parent);
-				t.position = p; t.rotation = r;
+				t.position = src.position;
+				t.rotation = src.rotation;
 			}
 			copyRoot.RefreshState();
 			return (T)map[original];
