@@ -5,47 +5,32 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>Listeners added here stand for the ones a scene sets in the inspector, so Instantiate
 	/// copies them and points those whose target lies inside the copy at the copy's object.</summary>
 	[Serializable]
-	public abstract class UnityEventBase
+	public class UnityEvent
 	{
-		[NonSerialized] internal List<Delegate> calls = new List<Delegate>();
+		[NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
 
+		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
 
-		internal UnityEventBase CloneWith(Func<Object, Object> remap)
-		{
-			var copy = (UnityEventBase)Activator.CreateInstance(GetType());
-			foreach (Delegate d in calls)
-			{
-				Object target = d.Target as Object;
-				Object mapped = target != null ? remap(target) : null;
-				copy.calls.Add(mapped != null && !ReferenceEquals(mapped, target) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d);
-			}
-			return copy;
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent : UnityEventBase
-	{
-		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void Invoke()
 		{
 			foreach (UnityAction call in calls.ToArray()) call();
 		}
-	}
 
-	[Serializable]
-	public class UnityEvent<T0> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void Invoke(T0 arg0)
+		internal UnityEvent CloneWith(Func<Object, Object> remap)
 		{
-			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+			var copy = new UnityEvent();
+			foreach (UnityAction call in calls)
+			{
+				Object target = call.Target as Object;
+				Object mapped = target != null ? remap(target) : null;
+				copy.calls.Add(mapped != null && !ReferenceEquals(mapped, target) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), mapped, call.Method) : call);
+			}
+			return copy;
 		}
 	}
 }

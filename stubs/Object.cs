@@ -148,7 +148,7 @@ namespace UnityEngine
 		static bool IsSerializableType(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-			if (typeof(Object).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t)) return true;
+			if (typeof(Object).IsAssignableFrom(t) || typeof(UnityEvent).IsAssignableFrom(t)) return true;
 			if (typeof(Delegate).IsAssignableFrom(t)) return false;
 			if (t.IsArray) return t.GetArrayRank() == 1 && IsElementType(t.GetElementType());
 			if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && IsElementType(t.GetGenericArguments()[0]);
@@ -171,7 +171,7 @@ namespace UnityEngine
 			}
 			Type t = value.GetType();
 			if (t.IsPrimitive || t.IsEnum || value is string || t.IsValueType) return value;
-			if (value is UnityEventBase ev)
+			if (value is UnityEvent ev)
 			{
 				return ev.CloneWith(x => map.TryGetValue(x, out Object m) ? m : x);
 			}
