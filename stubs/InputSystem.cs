@@ -20,7 +20,7 @@ namespace UnityEngine.InputSystem
 			if (actionNameOrId == null) throw new ArgumentNullException(nameof(actionNameOrId));
 			if (!byName.TryGetValue(actionNameOrId, out InputAction action))
 			{
-				action = new InputAction(actionNameOrId);
+				action = new InputAction();
 				byName[actionNameOrId] = action;
 			}
 			return action;
@@ -54,22 +54,15 @@ namespace UnityEngine.InputSystem
 		internal bool releasedThisFrame;
 		Vector2 value;
 
-		internal InputAction(string name) { this.name = name; }
-
-		public string name { get; }
-
 		public bool IsPressed() { return pressed; }
 
 		/// <summary>True during the frame after a press, even if the button was let go again before that frame.</summary>
 		public bool WasPressedThisFrame() { return pressedThisFrame; }
 
+		/// <summary>The Vector2 the host set (the scripts read Move and Look this way).</summary>
 		public T ReadValue<T>() where T : struct
 		{
-			object result;
-			if (typeof(T) == typeof(Vector2)) result = value;
-			else if (typeof(T) == typeof(float)) result = pressed ? 1f : 0f;
-			else throw new InvalidOperationException("Cannot read value of type '" + typeof(T).Name + "' from action '" + name + "'");
-			return (T)result;
+			return (T)(object)value;
 		}
 
 		// ---- host side ----
