@@ -33,7 +33,7 @@ namespace UnityEngine
 		// Sources currently playing (paused ones included); stepped once a frame after Update.
 		static readonly List<AudioSource> active = new List<AudioSource>();
 		// Starts heard this frame: printed at the frame's end, where the game has placed the sound.
-		static readonly List<KeyValuePair<AudioSource, float>> started = new List<KeyValuePair<AudioSource, float>>();
+		static readonly List<KeyValuePair<AudioSource, float>> startsThisFrame = new List<KeyValuePair<AudioSource, float>>();
 
 		public AudioClip clip;
 		public bool loop;
@@ -51,7 +51,7 @@ namespace UnityEngine
 		{
 			EngineLoop.AfterUpdate += Step;
 			EngineLoop.EndOfFrame += Announce;
-			EngineLoop.OnReset += dt => { active.Clear(); started.Clear(); };
+			EngineLoop.OnReset += dt => { active.Clear(); startsThisFrame.Clear(); };
 		}
 
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
@@ -60,11 +60,7 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing && !paused; } }
 
 		/// <summary>Playback position in seconds, within the clip.</summary>
-		public float time
-		{
-			get { return (float)position; }
-			set { position = clip == null ? 0 : Math.Clamp(value, 0f, clip.length); }
-		}
+		public float time { get { return (float)position; } }
 
 		/// <summary>Starts the clip from the beginning; does nothing on a disabled source, an inactive object or without a clip.</summary>
 		public void Play()
@@ -74,7 +70,7 @@ namespace UnityEngine
 			paused = false;
 			position = 0;
 			if (!active.Contains(this)) active.Add(this);
-			started.Add(new KeyValuePair<AudioSource, float>(this, volume));
+			startsThisFrame.Add(new KeyValuePair<AudioSource, float>(this, volume));
 			played?.Invoke(this);
 		}
 
@@ -105,12 +101,12 @@ namespace UnityEngine
 
 		static void Announce(float deltaTime)
 		{
-			foreach (var start in started)
+			foreach (var start in startsThisFrame)
 			{
 				AudioSource s = start.Key;
 				if (s) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[sound] {0} volume {1:0.00} at {2}", s.clip.name, start.Value, s.transform.position));
 			}
-			started.Clear();
+			startsThisFrame.Clear();
 		}
 
 		// Time is scaled, as the game's own audio timers (AudioManager, AudioTemplate) count Time.deltaTime against it.

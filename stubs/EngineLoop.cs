@@ -289,7 +289,6 @@ namespace UnityEngine
 			logged?.Invoke(line);
 		}
 
-		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 	}

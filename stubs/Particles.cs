@@ -47,7 +47,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-		public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
 
 		/// <summary>Both behaviours end playback at once: there are no live particles to wait for.</summary>
 		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)

@@ -72,7 +72,6 @@ namespace UnityEngine
 		Vector3 m_Center = Vector3.zero;
 		float m_Radius = 0.5f;
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
 		public override Bounds bounds
@@ -107,7 +106,7 @@ namespace UnityEngine
 		public float linearDamping { get { return m_LinearDamping; } set { m_LinearDamping = Mathf.Max(value, 0f); } }
 		public Vector3 linearVelocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Vector3 position { get { return transform.position; } }
 
 		/// <summary>Ignored on kinematic or inactive bodies.</summary>
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -168,23 +167,16 @@ namespace UnityEngine
 		public Vector3 point { get { return m_Point; } }
 	}
 
-	/// <summary>What one side of a collision is told: everything here names the other side.</summary>
+	/// <summary>What each side of a collision is told: where the two met.</summary>
 	public class Collision
 	{
-		readonly Collider m_Collider;
-		readonly Rigidbody m_Rigidbody;
 		readonly ContactPoint[] m_Contacts;
 
-		internal Collision(Collider other, Rigidbody otherBody, Vector3 point)
+		internal Collision(Vector3 point)
 		{
-			m_Collider = other;
-			m_Rigidbody = otherBody;
 			m_Contacts = new[] { new ContactPoint(point) };
 		}
 
-		public Collider collider { get { return m_Collider; } }
-		public GameObject gameObject { get { return m_Collider.gameObject; } }
-		public Rigidbody rigidbody { get { return m_Rigidbody; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
 	}
 
@@ -372,11 +364,10 @@ namespace UnityEngine
 			body.transform.position += step * first;
 			if (hitOther == null) return;
 
-			Vector3 point = ContactPointOf(hitOwn, hitOther);
-			Rigidbody otherBody = hitOther.attachedRigidbody;
+			var collision = new Collision(ContactPointOf(hitOwn, hitOther));
 			// Handlers still read the body's velocity at impact; it stops afterwards unless a handler set a new one.
-			SendMessage(hitOwn, "OnCollisionEnter", new Collision(hitOther, otherBody, point));
-			SendMessage(hitOther, "OnCollisionEnter", new Collision(hitOwn, body, point));
+			SendMessage(hitOwn, "OnCollisionEnter", collision);
+			SendMessage(hitOther, "OnCollisionEnter", collision);
 			if (body.linearVelocity == v) body.linearVelocity = Vector3.zero;
 		}
 

@@ -31,17 +31,9 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+		public Bounds bounds { get { return m_Bounds; } }
 
 		static Vector3[] Copy(Vector3[] v) { return v == null ? new Vector3[0] : (Vector3[])v.Clone(); }
-
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Triangles = new int[0];
-			m_Bounds = default(Bounds);
-		}
 
 		/// <summary>Each vertex gets the average of the normals of the triangles using it (front faces wind clockwise).</summary>
 		public void RecalculateNormals()
