@@ -239,8 +239,8 @@ public class AlertDetector : MonoBehaviour
     {
         // The distance check uses squared lengths to avoid a square root. The angle is measured in
         // the horizontal plane only. A ray to the target that hits anything on obstaclesMask
-        // within maxDistance hides it.
-        return Vector3.SqrMagnitude(pos - transform.position) < maxDistance * maxDistance && Vector3.Angle(transform.forward.ToY(0), (pos - transform.position).ToY(0)) < halfAngle && !Physics.Raycast(transform.position, pos - transform.position, maxDistance, obstaclesMask);
+        // before reaching it hides it.
+        return Vector3.SqrMagnitude(pos - transform.position) < maxDistance * maxDistance && Vector3.Angle(transform.forward.ToY(0), (pos - transform.position).ToY(0)) < halfAngle && !Physics.Raycast(transform.position, pos - transform.position, Vector3.Distance(transform.position, pos), obstaclesMask);
     }
 
     void Alert()

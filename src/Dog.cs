@@ -237,7 +237,7 @@ public class Dog : Character_Base
             };
             chase.process_func = () =>
             {
-                if (walker.DestinationIsReached())
+                if (currentTarget != null && walker.DestinationIsReached())
                 {
                     if (Vector3.Distance(transform.position, currentTarget.transform.position) < attackDistance)
                     {

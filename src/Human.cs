@@ -262,6 +262,7 @@ public class Human : Character_Base
             debug_state = "try_shot";
 
             nmAgent.enabled = true;
+            walker.PauseMovement();
 
             animator.SetFloat("blend_idle", 0);
             animator.SetFloat("blend_movement", 0);

@@ -38,12 +38,16 @@ public class SphereCage : MonoBehaviour
         }
 
         lifeTimer += Time.deltaTime;
-        // On expiry the character is released and enabled; its NavMeshAgent stays disabled, and
-        // the sphere is deactivated for reuse.
+        // On expiry the character is released and enabled with its NavMeshAgent, and the sphere
+        // is deactivated for reuse.
         if(lifeTimer > lifeTimeSec)
         {
             character.transform.SetParent(null);
             character.enabled = true;
+            if(character.TryGetComponent<NavMeshAgent>(out NavMeshAgent agent))
+            {
+                agent.enabled = true;
+            }
             gameObject.SetActive(false);
         }
     }   

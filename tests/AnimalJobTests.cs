@@ -253,6 +253,11 @@ public class AnimalJobTests
         Until(() => Vector3.Distance(away, dog.transform.position) < dog.attackDistance, 2);
         float health = player.health;
         Until(() => player.health < health - 0.05f, 0.2f);
+
+        player.health = 0.1f;
+        Until(() => !player.IsLife, 2.2f);
+        Until(() => dog.securityPoints.Exists(p => p.position == dog.walker.targetPoint), 3);
+        Assert.DoesNotContain(Game.logs, line => line.Contains("Exception"));
     }
 
     [Fact]
@@ -358,6 +363,8 @@ public class AnimalJobTests
         Game.Seconds(0.6f);
         Assert.Equal(player.transform.position, walker.targetPoint);
         Assert.Equal(FaceAnimator.EyeExpressions.Angry, face.eye);
+        Until(() => player.health < 0.75f, 1.5f);
+        Assert.InRange(Vector3.Distance(human.transform.position, player.transform.position), 3, 3.75f);
 
         PlaceP1(new Vector3(10, 0, -12));
         Until(() => face.eye == FaceAnimator.EyeExpressions.Default, 2);
@@ -476,7 +483,7 @@ public class AnimalJobTests
         check((tr.position - tr.forward * 4).ToY(0), 4, false);
         check(front, 5, true);
         check((tr.position + tr.forward * 7.5f).ToY(0), 5, false);
-        check(front, 6, true);
+        check((tr.position + tr.forward * 1.5f).ToY(0), 6, true);
         target.alertTag = "Cat";
         check(front, 6, false);
         target.alertTag = "Player";

@@ -294,19 +294,26 @@ public class PlayerJobTests
         Assert.True(Playing("magnet"));
         float reach = crate.position.z - 0.6f - magnet.muzzle.position.z;
         Assert.Equal(1 + reach, magnet.magnetRay.transform.localScale.z, 2);
+        Game.Action("Sprint").Release();
+        Game.Frames(1);
+        Assert.True(Playing("magnet"), "the attack lasts while its button is held");
         Game.Action("Attack").Release();
         Game.Frames(1);
         Assert.False(Playing("magnet"));
         Assert.False(magnet.magnetRay.gameObject.activeSelf);
 
         crate.linearVelocity = Vector3.zero;
+        Game.Action("Sprint").Press();
+        Game.Frames(2);
         Game.Action("Attack1").Press();
         Game.Frames(10);
         Assert.True(crate.linearVelocity.z > 0, "Attack1 pushes away from the gun");
         Assert.True(Playing("magnet"));
         Game.Action("Attack1").Release();
+        Game.Action("Sprint").Release();
         Game.Frames(1);
         Assert.False(Playing("magnet"));
+        Assert.Equal(2, Count("magnet"));
     }
 
     [Fact]
@@ -338,10 +345,16 @@ public class PlayerJobTests
         Near(Vector3.one * 2, cage.transform.localScale);
 
         Game.Action("Attack").Release();
+        Game.Action("Sprint").Release();
         Game.Seconds(10.1f);
         Assert.Null(target.transform.parent);
         Assert.True(target.enabled);
         Assert.False(cage.gameObject.activeSelf);
+        Game.Tap("Next");
+        Vector3 released = target.transform.position;
+        Game.Action("Move").SetValue(new Vector2(0, 1));
+        Game.Frames(10);
+        Assert.True(target.transform.position != released, "the released player walks");
     }
 
     [Fact]
