@@ -170,7 +170,8 @@ public static partial class Scenes
 		spherizator.maxDistance = 10;
 		spherizator.rootGun = spherizatorRoot.transform;
 		spherizator.muzzle = spherizatorMuzzle.transform;
-		spherizator.castMask = hitMask;
+		// The Ragdoll layer too, so the beam reaches a dead character's CharacterPart.
+		spherizator.castMask = hitMask | (1 << RagdollLayer);
 		spherizator.forceMassPerSec = 0.25f;
 		spherizator.sphereSagePrefab = cage;
 		spherizator.combatModel = spherizatorModel;

@@ -67,10 +67,15 @@ public static partial class Scenes
 		parrotClips.clips.Add(new Audio_Setting { clip = AudioClip.Create("parrot-1", 33075, 1, 44100, false), volume = 1 });
 		parrotClips.clips.Add(new Audio_Setting { clip = AudioClip.Create("parrot-2", 33075, 1, 44100, false), volume = 0.7f });
 
+		// The dog and the parrot ask for their call every frame; collapse lets one call finish before the next.
 		AudioData dogBark = WorldAudioEntry("dog-1", 0.5f, 1);
 		dogBark.randomData = dogBarkClips;
+		dogBark.collapse = true;
+		dogBark.collapseTime = 0.5f;
 		AudioData parrotCall = WorldAudioEntry("parrot-1", 0.75f, 1);
 		parrotCall.randomData = parrotClips;
+		parrotCall.collapse = true;
+		parrotCall.collapseTime = 0.75f;
 		AudioData step = WorldAudioEntry("step-1", 0.25f, 0.5f);
 		step.randomData = stepClips;
 		step.collapse = true;

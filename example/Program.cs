@@ -29,13 +29,14 @@ public static class Program
 	{
 		string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0) return true;
+		float[] numbers;
 		switch (parts[0])
 		{
 			case "frames":
-				RunFrames(int.Parse(parts[1], CultureInfo.InvariantCulture));
+				if (Numbers(parts, 1, output, out numbers)) RunFrames((int)numbers[0]);
 				break;
 			case "wait":
-				RunFrames(Mathf.CeilToInt(Number(parts[1]) / FrameTime));
+				if (Numbers(parts, 1, output, out numbers)) RunFrames(Mathf.CeilToInt(numbers[0] / FrameTime));
 				break;
 			case "press":
 				InputSystem.actions.FindAction(parts[1]).Press();
@@ -45,7 +46,10 @@ public static class Program
 				break;
 			case "move":
 			case "look":
-				InputSystem.actions.FindAction(parts[0] == "move" ? "Move" : "Look").SetValue(new Vector2(Number(parts[1]), Number(parts[2])));
+				if (Numbers(parts, 2, output, out numbers))
+				{
+					InputSystem.actions.FindAction(parts[0] == "move" ? "Move" : "Look").SetValue(new Vector2(numbers[0], numbers[1]));
+				}
 				break;
 			case "send":
 				Send(parts, output);
@@ -62,7 +66,20 @@ public static class Program
 		return !EngineLoop.quitRequested;
 	}
 
-	static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+	/// <summary>Reads the count numbers after the command; when one is missing or not a number, says so and answers false.</summary>
+	static bool Numbers(string[] parts, int count, TextWriter output, out float[] numbers)
+	{
+		numbers = new float[count];
+		for (int i = 0; i < count; i++)
+		{
+			if (parts.Length <= i + 1 || !float.TryParse(parts[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]))
+			{
+				output.WriteLine(parts[0] + " needs " + (count == 1 ? "a number" : count + " numbers") + ": " + string.Join(" ", parts));
+				return false;
+			}
+		}
+		return true;
+	}
 
 	static void RunFrames(int count)
 	{

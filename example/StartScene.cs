@@ -1,4 +1,4 @@
-// Builds the StartScene: StartScreen with its player figures, AudioManager with the click and music sounds, the buttons, DropdownSample and ClickDebug.
+// Builds the StartScene: StartScreen with its player figures, AudioManager with the click and music sounds, a free chime, the buttons, DropdownSample and ClickDebug.
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -41,6 +41,17 @@ public static partial class Scenes
 		}
 		audioRoot.SetActive(true);
 
+		// A free sound: on its first enable it registers itself with the AudioManager and plays where it stands.
+		var chime = new GameObject("Chime");
+		chime.SetActive(false);
+		chime.transform.position = new Vector3(1, 2, 3);
+		AudioSource chimeSource = chime.AddComponent<AudioSource>();
+		chimeSource.clip = AudioClip.Create("chime", 8820, 1, 44100, false);
+		chimeSource.playOnAwake = false;
+		chimeSource.volume = 0.7f;
+		chime.AddComponent<AudioObject>().playOnEnable = true;
+		chime.SetActive(true);
+
 		// The start screen with one figure per possible player; Start shows LevelManager.playersCount of them.
 		var startScreen = new GameObject("StartScreen");
 		StartScreen screen = startScreen.AddComponent<StartScreen>();
@@ -71,6 +82,7 @@ public static partial class Scenes
 		AddEvent(audioListener, "music-b", () => AudioManager.PlayMusic("music-b"));
 		AddEvent(audioListener, "stop-music", () => AudioManager.StopMusic());
 		AddEvent(audioListener, "music-half", () => audioManager.MusicVolumeToPercent(0.5f, 1f));
+		AddEvent(audioListener, "music-full", () => audioManager.MusicRecoverVolume());
 		AddEvent(audioListener, "click-later", () => AudioManager.PlayAudio("click", 0.5f));
 		AddEvent(audioListener, "click-at", () => AudioManager.PlayAudio("click", new Vector3(2, 0, 1)));
 

@@ -396,6 +396,9 @@ public class AnimalJobTests
         Until(() => parrot.myNoise.gameObject.activeSelf, 1);
         Until(() => Vector3.Angle(tr.forward, (player.transform.position - tr.position).ToY(0)) < 1, 1);
         Assert.Contains(Game.sounds, s => s.StartsWith("parrot-"));
+        int calls = Game.sounds.FindAll(s => s.StartsWith("parrot-")).Count;
+        Game.Seconds(2);
+        Assert.InRange(Game.sounds.FindAll(s => s.StartsWith("parrot-")).Count - calls, 2, 3);
         PlaceP1(new Vector3(15, 0, -15));
         Until(() => !parrot.myNoise.gameObject.activeSelf, 1);
 

@@ -43,41 +43,35 @@ public class AudioAndToolTests
         AudioManager manager = AudioManager.Instance;
         Game.Find("AddPlayerButton").SendMessage("Play");
         Game.Frames(1);
-        Assert.Equal(new[] { "click" }, Game.sounds);
-        AudioObject copy = Assert.Single(manager.audioPool);
+        Assert.Equal(new[] { "chime", "click" }, Game.sounds);
+        Assert.Equal(2, manager.audioPool.Count);
+        AudioObject copy = manager.audioPool[1];
         Assert.Equal("AudioPool", copy.transform.parent.name);
         Assert.Equal(0.8f, copy.GetActiveAudioSource().volume);
 
         Game.Seconds(0.4f);
         Assert.False(copy.IsPlaying());
         Send("AudioEvents", "click-at");
-        Assert.Same(copy, Assert.Single(manager.audioPool));
+        Assert.Equal(2, manager.audioPool.Count);
         Assert.True(copy.IsPlaying());
         Assert.Equal(new Vector3(2, 0, 1), copy.transform.position);
 
         Game.Seconds(0.4f);
         Send("AudioEvents", "click-later");
         Game.Seconds(0.45f);
-        Assert.Equal(2, Game.sounds.Count);
-        Game.Seconds(0.1f);
         Assert.Equal(3, Game.sounds.Count);
-        Assert.Single(manager.audioPool);
+        Game.Seconds(0.1f);
+        Assert.Equal(4, Game.sounds.Count);
+        Assert.Equal(2, manager.audioPool.Count);
     }
 
     [Fact]
     public void Job24_a_playOnEnable_AudioObject_registers_itself_and_plays_once()
     {
         Game.Load("StartScene");
-        AudioSource source = Source("chime", null, 0.2f, 0.7f);
-        source.gameObject.transform.position = new Vector3(1, 2, 3);
-        AudioObject chime = source.gameObject.AddComponent<AudioObject>();
-        chime.playOnEnable = true;
-        int listed = AudioManager.Instance.sounds.Count;
-
-        source.gameObject.SetActive(true);
-        Game.Frames(5);
+        AudioObject chime = Game.Find<AudioObject>("Chime");
         Assert.Contains(chime, AudioManager.Instance.sounds);
-        Assert.Equal(listed + 1, AudioManager.Instance.sounds.Count);
+        int listed = AudioManager.Instance.sounds.Count;
         Assert.Equal(new[] { "chime" }, Game.sounds);
         AudioObject copy = Assert.Single(AudioManager.Instance.audioPool);
         Assert.Equal(new Vector3(1, 2, 3), copy.transform.position);
@@ -86,11 +80,12 @@ public class AudioAndToolTests
         Assert.False(copy.IsPlaying());
         Assert.Single(Game.sounds);
 
-        source.gameObject.SetActive(false);
-        source.gameObject.SetActive(true);
+        chime.gameObject.SetActive(false);
+        chime.gameObject.SetActive(true);
         Game.Frames(1);
         Assert.Equal(new[] { "chime", "chime" }, Game.sounds);
         Assert.Same(copy, Assert.Single(AudioManager.Instance.audioPool));
+        Assert.Equal(listed, AudioManager.Instance.sounds.Count);
     }
 
     [Fact]
@@ -111,10 +106,10 @@ public class AudioAndToolTests
         UnityEngine.Random.InitState(3);
         root.SetActive(true);
         AudioSource chosen = bark.GetActiveAudioSource();
-        AudioSource played = Assert.Single(AudioManager.Instance.audioPool).GetActiveAudioSource();
+        AudioSource played = AudioManager.Instance.audioPool[1].GetActiveAudioSource();
         Assert.Same(chosen.clip, played.clip);
         Assert.Equal(chosen.volume, played.volume);
-        Assert.Equal(new[] { chosen.clip.name }, Game.sounds);
+        Assert.Equal(new[] { "chime", chosen.clip.name }, Game.sounds);
     }
 
     [Fact]
@@ -126,11 +121,11 @@ public class AudioAndToolTests
         button.SendMessage("Play");
         Game.Frames(3);
         button.SendMessage("Play");
-        Assert.Single(Game.sounds);
+        Assert.Equal(2, Game.sounds.Count);
         Game.Seconds(0.1f);
         button.SendMessage("Play");
-        Assert.Equal(2, Game.sounds.Count);
-        Assert.Equal(2, AudioManager.Instance.audioPool.Count);
+        Assert.Equal(3, Game.sounds.Count);
+        Assert.Equal(3, AudioManager.Instance.audioPool.Count);
 
         Game.Load("House");
         Game.Frames(1);
@@ -151,16 +146,16 @@ public class AudioAndToolTests
         Game.Load("StartScene");
         AudioManager manager = AudioManager.Instance;
         Send("AudioEvents", "music-a");
-        AudioSource a = manager.audioPool[0].GetActiveAudioSource();
+        AudioSource a = manager.audioPool[1].GetActiveAudioSource();
         Game.Seconds(1);
         Assert.Equal(0.3f, a.volume, 0.03f);
         Game.Seconds(1.1f);
         Assert.Equal(0.6f, a.volume, 0.001f);
         Send("AudioEvents", "music-a");
-        Assert.Single(manager.audioPool);
+        Assert.Equal(2, manager.audioPool.Count);
 
         Send("AudioEvents", "music-b");
-        AudioSource b = manager.audioPool[1].GetActiveAudioSource();
+        AudioSource b = manager.audioPool[2].GetActiveAudioSource();
         Assert.Equal("music-b", b.clip.name);
         Game.Seconds(1);
         Assert.Equal(0.3f, a.volume, 0.03f);
@@ -172,7 +167,7 @@ public class AudioAndToolTests
         Send("AudioEvents", "music-half");
         Game.Seconds(1.1f);
         Assert.Equal(0.3f, b.volume, 0.001f);
-        manager.MusicRecoverVolume();
+        Send("AudioEvents", "music-full");
         Game.Seconds(2.1f);
         Assert.Equal(0.6f, b.volume, 0.001f);
         Send("AudioEvents", "stop-music");
@@ -180,7 +175,7 @@ public class AudioAndToolTests
         Assert.True(b.isPlaying);
         Game.Seconds(1.1f);
         Assert.False(b.isPlaying);
-        Assert.Equal(new[] { "music-a", "music-b" }, Game.sounds);
+        Assert.Equal(new[] { "chime", "music-a", "music-b" }, Game.sounds);
     }
 
     [Fact]

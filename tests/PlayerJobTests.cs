@@ -497,29 +497,41 @@ public class PlayerJobTests
     }
 
     [Fact]
-    public void Spherizator_beam_on_a_part_cages_its_main_character()
+    public void Spherizator_beam_on_a_dead_characters_head_cages_the_character()
     {
         Game.Load("House");
         Game.Frames(1);
         Player p = P(1);
         AtRack(p, "SpherizatorRack");
-        var cat = Game.Find<Cat>("Cat");
-        var head = Game.Find<CharacterPart>("CatHead");
-        head.transform.SetParent(null);
-        head.transform.position = new Vector3(0.25f, 1, -5);
-        head.gameObject.layer = Scenes.CharacterLayer;
-        head.GetComponent<Collider>().enabled = true;
+        var human = Game.Find<Human>("Human");
+        var head = Game.Find<CharacterPart>("HumanHead");
+        Game.Seconds(1);
+        human.Hit(1, human.center.position, Vector3.forward);
+        human.transform.position += new Vector3(0.25f, 1, -5) - head.transform.position;
+        human.transform.rotation = Quaternion.identity;
 
         Game.Action("Sprint").Press();
         Game.Frames(2);
         Game.Action("Attack").Press();
-        Game.Seconds(4.2f);
-        Assert.False(cat.enabled);
+        Game.Seconds(12.2f);
+        SphereCage cage = human.transform.parent.GetComponent<SphereCage>();
+        Assert.Same(human, cage.character);
+        Assert.False(human.enabled);
         Assert.True(head.enabled);
-        SphereCage cage = cat.transform.parent.GetComponent<SphereCage>();
-        Assert.Same(cat, cage.character);
-        Assert.False(cat.GetComponent<NavMeshAgent>().enabled);
-        Near(Vector3.one * cat.radius * 2, cage.transform.localScale);
+        Near(Vector3.one * human.radius * 2, cage.transform.localScale);
+    }
+
+    [Fact]
+    public void Host_answers_a_command_missing_its_number_and_reads_on()
+    {
+        Game.Load("StartScene");
+        var output = new System.IO.StringWriter();
+        foreach (string line in new[] { "send StartScreen StartGame", "frames 2", "frames", "wait x", "move 1" })
+        {
+            Assert.True(Program.Run(line, output));
+        }
+        Assert.Equal(3, output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+        Assert.StartsWith("Scene House", Program.Show());
     }
 
     [Fact]
