@@ -81,8 +81,9 @@ public class Player : Character_Base
             }
         }
 
-        // Weapon: aiming lasts while Sprint is held, and on until a started attack's button is
-        // released, so that release still sends its Finish.
+        // Weapon
+        // Aiming lasts while Sprint is held, and on until a started attack's button is released,
+        // so that release still sends its Finish.
         if(sprintAction.IsPressed() || attackPressed || attack1Pressed)
         {
             // Aiming
