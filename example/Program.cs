@@ -39,10 +39,10 @@ public static class Program
 				if (Numbers(parts, 1, output, out numbers)) RunFrames(Mathf.CeilToInt(numbers[0] / FrameTime));
 				break;
 			case "press":
-				InputSystem.actions.FindAction(parts[1]).Press();
+				if (Words(parts, 1, "an action name", output)) InputSystem.actions.FindAction(parts[1]).Press();
 				break;
 			case "release":
-				InputSystem.actions.FindAction(parts[1]).Release();
+				if (Words(parts, 1, "an action name", output)) InputSystem.actions.FindAction(parts[1]).Release();
 				break;
 			case "move":
 			case "look":
@@ -52,7 +52,7 @@ public static class Program
 				}
 				break;
 			case "send":
-				Send(parts, output);
+				if (Words(parts, 2, "an object name and a method", output)) Send(parts, output);
 				break;
 			case "show":
 				output.Write(Show());
@@ -79,6 +79,14 @@ public static class Program
 			}
 		}
 		return true;
+	}
+
+	/// <summary>Answers whether the command has count words after it; when it has fewer, says what it needs.</summary>
+	static bool Words(string[] parts, int count, string needed, TextWriter output)
+	{
+		if (parts.Length > count) return true;
+		output.WriteLine(parts[0] + " needs " + needed + ": " + string.Join(" ", parts));
+		return false;
 	}
 
 	static void RunFrames(int count)

@@ -121,6 +121,12 @@ public class Human : Character_Base
     }
     void Update()
     {
+        // A dead Human runs no more steps.
+        if (IsLife == false)
+        {
+            return;
+        }
+
         current_behaviour.Process();
     }
 

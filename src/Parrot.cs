@@ -100,6 +100,12 @@ public class Parrot : Character_Base
 
     private void Update()
     {
+        // A dead parrot runs no more steps and makes no more calls.
+        if(IsLife == false)
+        {
+            return;
+        }
+
         current_behaviour.Process();
 
         // Plays the squawk every frame while the noise object is active, which is during

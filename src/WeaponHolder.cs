@@ -56,7 +56,8 @@ public class WeaponHolder : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
-        if(other.TryGetComponent<Player>(out Player player))
+        // Serves only the player in control, the one the Interact press belongs to.
+        if(other.TryGetComponent<Player>(out Player player) && player.activeControl)
         {
             // Edge-triggered: one interaction per press while inside the trigger.
             if(InteractAction.IsPressed())

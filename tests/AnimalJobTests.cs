@@ -117,6 +117,10 @@ public class AnimalJobTests
         }
         Assert.Equal(Scenes.RagdollLayer, spine.gameObject.layer);
         Assert.Equal(ragdoll.drag, spine.GetComponent<Rigidbody>().linearDamping);
+
+        Quaternion turn = parrot.transform.rotation;
+        Game.Seconds(11);
+        Assert.Equal(turn, parrot.transform.rotation);
     }
 
     [Fact]

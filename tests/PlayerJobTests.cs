@@ -205,7 +205,7 @@ public class PlayerJobTests
     [Fact]
     public void Job07_Weapon_racks_take_swap_and_leave_weapons_and_switch_models()
     {
-        Game.Load("House");
+        Game.Load("House", 2);
         Game.Frames(1);
         Player p = P(1);
         var gun = Game.Find<AlienGun>("AlienGun");
@@ -240,6 +240,12 @@ public class PlayerJobTests
         Assert.Same(gunRack.previewPoint, magnet.transform.parent);
         Assert.True(magnet.previewModel.activeSelf);
         Assert.False(magnet.combatModel.activeSelf);
+
+        AtRack(p, "SpherizatorRack");
+        Game.Tap("Next");
+        AtRack(P(2), "AlienGunRack");
+        Assert.Same(magnet, P(2).weapon);
+        Assert.IsType<Spherizator>(p.weapon);
     }
 
     [Fact]
@@ -508,12 +514,13 @@ public class PlayerJobTests
         Game.Seconds(1);
         human.Hit(1, human.center.position, Vector3.forward);
         human.transform.position += new Vector3(0.25f, 1, -5) - head.transform.position;
-        human.transform.rotation = Quaternion.identity;
+        human.transform.rotation = Quaternion.Euler(0, 180, 0);
 
         Game.Action("Sprint").Press();
         Game.Frames(2);
         Game.Action("Attack").Press();
         Game.Seconds(12.2f);
+        Assert.Equal(1f, p.health);
         SphereCage cage = human.transform.parent.GetComponent<SphereCage>();
         Assert.Same(human, cage.character);
         Assert.False(human.enabled);
@@ -522,15 +529,15 @@ public class PlayerJobTests
     }
 
     [Fact]
-    public void Host_answers_a_command_missing_its_number_and_reads_on()
+    public void Host_answers_a_command_missing_its_number_or_name_and_reads_on()
     {
         Game.Load("StartScene");
         var output = new System.IO.StringWriter();
-        foreach (string line in new[] { "send StartScreen StartGame", "frames 2", "frames", "wait x", "move 1" })
+        foreach (string line in new[] { "send StartScreen StartGame", "frames 2", "frames", "wait x", "move 1", "press", "release", "send", "send StartScreen" })
         {
             Assert.True(Program.Run(line, output));
         }
-        Assert.Equal(3, output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+        Assert.Equal(7, output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
         Assert.StartsWith("Scene House", Program.Show());
     }
 
