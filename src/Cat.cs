@@ -43,6 +43,8 @@ public class Cat : Character_Base
     /// </summary>
     void Start()
     {
+        // This Start hides Character_Base.Start, so it switches the ragdoll off itself.
+        OnStart();
         InitBehaviour();
         current_behaviour = passive;
     }

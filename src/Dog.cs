@@ -35,6 +35,8 @@ public class Dog : Character_Base
 
     void Start()
     {
+        // This Start hides Character_Base.Start, so it switches the ragdoll off itself.
+        OnStart();
         InitBehaviour();
         current_behaviour = passive;
     }
@@ -282,14 +284,16 @@ public class Dog : Character_Base
                 if (timer > 2)
                 {
                     timer = 0;
-                    if (currentTarget.gameObject.TryGetComponent(out Character_Base ch))
-                    {
-                        ch.Hit(0.1f, currentTarget.center.position, currentTarget.center.position - transform.position);
-                    }
-                    // Once the target is out of reach or gone the attack list restarts from chase.
+                    // Once the target is out of reach or gone the attack list restarts from chase,
+                    // without a bite.
                     if (!(currentTarget.enabled && Vector3.Distance(transform.position, currentTarget.transform.position) < attackDistance))
                     {
                         attack.ResetAll();
+                        return;
+                    }
+                    if (currentTarget.gameObject.TryGetComponent(out Character_Base ch))
+                    {
+                        ch.Hit(0.1f, currentTarget.center.position, currentTarget.center.position - transform.position);
                     }
                 }
             };

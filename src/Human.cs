@@ -93,6 +93,8 @@ public class Human : Character_Base
 
     void Start()
     {
+        // This Start hides Character_Base.Start, so it switches the ragdoll off itself.
+        OnStart();
         InitBehaviour();
 
         current_behaviour = passive;

@@ -61,9 +61,10 @@ public class NoiseDetector : MonoBehaviour
 
         for (int i = 0; i < all_noise.Count; i++)
         {
-            // The test uses the point on the source's noise sphere nearest this detector, so it
-            // fires once the detector is within radius plus maxDistance of the source.
-            if (InZone(all_noise[i].transform.position + (transform.position - all_noise[i].transform.position).normalized * all_noise[i].radius) && tags.Contains(all_noise[i].alertTag))
+            // The test uses the point of the source's noise sphere nearest this detector (the
+            // detector itself when inside it), so it fires once the detector is within radius plus
+            // maxDistance of the source.
+            if (InZone(Vector3.MoveTowards(all_noise[i].transform.position, transform.position, all_noise[i].radius)) && tags.Contains(all_noise[i].alertTag))
             {
                 if (currentTargets.Contains(all_noise[i]))
                 {

@@ -66,6 +66,8 @@ public class Parrot : Character_Base
 
     private void Start()
     {
+        // This Start hides Character_Base.Start, so it switches the ragdoll off itself.
+        OnStart();
         InitBehaviour();
         // Start runs after the first OnEnable, so the initial behaviour is set here rather than
         // there.

@@ -25,6 +25,8 @@ public class Player : Character_Base
 
     void Start()
     {
+        // This Start hides Character_Base.Start, so it switches the ragdoll off itself.
+        OnStart();
         moveAction =    InputSystem.actions.FindAction("Move");
         jumpAction =    InputSystem.actions.FindAction("Jump");
         attackAction =  InputSystem.actions.FindAction("Attack");

@@ -49,7 +49,14 @@ public class AnimalJobTests
     public void Job14_Hit_bleeds_at_the_nearest_bone_and_death_turns_on_the_ragdoll()
     {
         Game.Load("House");
+        var characters = new Character_Base[] { Game.Find<Cat>("Cat"), Game.Find<Dog>("Dog"), Game.Find<Human>("Human"), Game.Find<Parrot>("Parrot"), Game.Find<Player>("Player1") };
+        foreach (Character_Base character in characters) character.ragdoll.ActivateRagdoll();
         Game.Frames(2);
+        foreach (Character_Base character in characters)
+        {
+            Assert.True(character.ragdoll.animator.enabled, character.name + " starts with its ragdoll off");
+            Assert.All(character.ragdoll.bonesRB, rb => Assert.True(rb.isKinematic));
+        }
         Human human = Game.Find<Human>("Human");
         Transform hips = Game.Find("HumanHips").transform, head = Game.Find("HumanHead").transform;
         CharacterPart part = head.GetComponent<CharacterPart>();
@@ -252,10 +259,11 @@ public class AnimalJobTests
         Assert.InRange(Until(() => player.health < 0.75f, 3), 1.95f, 2.1f);
 
         Vector3 away = dog.transform.position + Vector3.right * 4;
+        float health = player.health;
         PlaceP1(away);
         Until(() => dog.walker.targetPoint == away && !dog.walker.DestinationIsReached(), 2.2f);
+        Assert.Equal(health, player.health);
         Until(() => Vector3.Distance(away, dog.transform.position) < dog.attackDistance, 2);
-        float health = player.health;
         Until(() => player.health < health - 0.05f, 0.2f);
 
         player.health = 0.1f;
@@ -572,6 +580,7 @@ public class AnimalJobTests
         at(10, 1);
         at(10 + 8 + 0.3f, 1);
         Assert.Empty(ears.CurrentTargets);
+        at(1, 2);
         at(10 + 8 - 0.3f, 2);
         source.alertTag = "Dog";
         at(19, 2);
