@@ -17,14 +17,15 @@ public class Portal : MonoBehaviour
 
     public void OnTriggerStay(Collider other)
     {
-        // Latches a press; the teleport fires on a later frame while Jump is still held, so one
-        // press moves the player once.
-        if(jumpAction.IsPressed())
+        // Latches a new press of the controlled player standing here; the teleport fires on a later
+        // frame, so one press moves the player once.
+        bool controlled = other.TryGetComponent<Player>(out Player player) && player.activeControl;
+        if(controlled && jumpAction.WasPressedThisFrame())
         {
             pressed = true;
         }
 
-        if(other.TryGetComponent<Player>(out Player player) && player.activeControl && pressed && jumpAction.WasPressedThisFrame() == false)
+        if(controlled && pressed && jumpAction.WasPressedThisFrame() == false)
         {
             // Disables the destination collider for 0.5 s so the player is not instantly sent
             // back.
@@ -42,5 +43,11 @@ public class Portal : MonoBehaviour
             sphereCage.infinityLife = true;
             AudioManager2.main.PlayAudioInWorld("portal", AudioType.World, transform.position);
         }
+    }
+
+    public void OnTriggerExit(Collider other)
+    {
+        // A press latched for a player who walks out is not kept for a later entry.
+        pressed = false;
     }
 }

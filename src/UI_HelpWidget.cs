@@ -16,8 +16,8 @@ public class UI_HelpWidget : MonoBehaviour
     {
         if (root.gameObject.activeSelf)
         { 
-            // Falls back to Camera.current when no camera is assigned.
-            Camera cam = myCamera == null ? Camera.current : myCamera;
+            // Falls back to the main camera when no camera is assigned.
+            Camera cam = myCamera == null ? Camera.main : myCamera;
             // Rotates the root to face along the camera's centre ray, so the popup stays square to
             // the view.
             root.transform.rotation = Quaternion.LookRotation(cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)).direction);

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Camera and Screen: field of view, viewport rays and the current camera (nothing is drawn), written from the game's callers.
-using System;
+// Stand-in for UnityEngine.Camera and Screen: field of view, viewport rays and the main camera (nothing is drawn), written from the game's callers.
 
 namespace UnityEngine
 {
@@ -7,24 +6,11 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f;
 
-		static long enableCount;
-		[NonSerialized] long enabledAt;
-
-		/// <summary>The running camera that was enabled last, or null.</summary>
-		public static Camera current
+		/// <summary>The first running camera whose object is tagged "MainCamera", or null.</summary>
+		public static Camera main
 		{
-			get
-			{
-				Camera last = null;
-				foreach (Camera c in EngineLoop.All<Camera>())
-				{
-					if (c.IsRunning && (last == null || c.enabledAt > last.enabledAt)) last = c;
-				}
-				return last;
-			}
+			get { return EngineLoop.All<Camera>().Find(c => c.IsRunning && c.gameObject.tag == "MainCamera"); }
 		}
-
-		internal override void EngineEnable() { enabledAt = ++enableCount; }
 
 		/// <summary>A ray from the camera's position through a viewport point ((0,0) bottom left, (1,1) top right); z is ignored.</summary>
 		public Ray ViewportPointToRay(Vector3 position)

@@ -16,6 +16,7 @@ namespace UnityEngine
 		readonly Transform m_transform;
 
 		public int layer;
+		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 

@@ -384,6 +384,21 @@ public class PlayerJobTests
         Assert.True(exit.collider.enabled);
         Game.Frames(30);
         Near(exit.transform.position, p.transform.position);
+
+        Vector3 entry = Game.Find("PortalA").transform.position;
+        Game.Action("Jump").Press();
+        Game.Frames(45);
+        Game.Action("Jump").Release();
+        Near(entry, p.transform.position);
+        Game.Frames(1);
+        Game.Action("Jump").Press();
+        Game.Frames(1);
+        Place(p, new Vector3(0, 0, -12));
+        Game.Action("Jump").Release();
+        Game.Frames(2);
+        Place(p, entry);
+        Game.Frames(2);
+        Near(entry, p.transform.position);
     }
 
     [Fact]
@@ -402,6 +417,11 @@ public class PlayerJobTests
         Assert.True(help.root.gameObject.activeSelf);
         Assert.Equal(message, help.messageTMP.text);
         Near(Vector3.one, help.root.localScale);
+        Near(p.myCamera.camera.transform.forward, help.root.forward);
+        help.myCamera = null;
+        p.myCamera.camera.gameObject.tag = "MainCamera";
+        help.root.rotation = Quaternion.Euler(0, 90, 0);
+        Game.Frames(1);
         Near(p.myCamera.camera.transform.forward, help.root.forward);
 
         Game.Action("Move").SetValue(new Vector2(0, 1));
@@ -555,6 +575,10 @@ public class PlayerJobTests
         Game.Frames(2);
         Near(entry, other.transform.position);
         Assert.DoesNotContain("portal", Game.sounds);
+        Place(P(1), entry);
+        Game.Frames(2);
+        Near(entry, P(1).transform.position);
+        Place(P(1), new Vector3(0, 0, -12));
 
         Place(other, new Vector3(10, 0, -15));
         var spherizator = Game.Find<Spherizator>("Spherizator");
