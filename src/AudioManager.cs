@@ -257,7 +257,12 @@ public class AudioManager : MonoBehaviour
 
     public static void StopMusic(float lastTrackFadeTime = 2)
     {
-        if (Instance != null && Instance.currentMusic != null) { Instance.currentMusic.VolumeChange(0, lastTrackFadeTime, true); }
+        if (Instance != null && Instance.currentMusic != null)
+        {
+            Instance.currentMusic.VolumeChange(0, lastTrackFadeTime, true);
+            // The stopping track is no longer current, so asking for it again starts it anew.
+            Instance.currentMusic = null;
+        }
     }
 
     public void PlayBackgroundMusic(string _id, float lastTrackFadeTime = 2, float volumeUpTime = 2)

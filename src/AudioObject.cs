@@ -26,7 +26,10 @@ public class AudioObject : MonoBehaviour
                     {
                         this._id = base.gameObject.name + base.gameObject.GetInstanceID().ToString();
                     }
-                    this._id = base.gameObject.name;
+                    else
+                    {
+                        this._id = base.gameObject.name;
+                    }
                 }
                 this.initedID = true;
             }

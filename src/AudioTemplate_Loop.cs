@@ -255,11 +255,13 @@ public class AudioTemplate_Loop : AudioTemplate
                 return;
             }
         }
-        if (this.lifeTime >= this.original.clip.length - num2)
+        // After the swap the window is read from the outgoing source, so it keeps ramping down.
+        float windowTime = this.audioSource2.enabled && !this.startMix ? this.audioSource2.time : this.lifeTime;
+        if (windowTime >= this.original.clip.length - num2)
         {
             float num4 = num2 * 0.5f;
             this.mixTimer += deltaTime;
-            if (this.lifeTime < this.original.clip.length - num4)
+            if (windowTime < this.original.clip.length - num4)
             {
                 if (!this.startMix)
                 {

@@ -86,6 +86,12 @@ public class AudioAndToolTests
         Assert.Equal(new[] { "chime", "chime" }, Game.sounds);
         Assert.Same(copy, Assert.Single(AudioManager.Instance.audioPool));
         Assert.Equal(listed, AudioManager.Instance.sounds.Count);
+
+        AudioSource bell = Source("Chime", null, 0.2f, 0.5f);
+        bell.clip = AudioClip.Create("bell", 8820, 1, 44100, false);
+        bell.gameObject.AddComponent<AudioObject>().playOnEnable = true;
+        bell.gameObject.SetActive(true);
+        Assert.Equal(new[] { "chime", "chime", "bell" }, Game.sounds);
     }
 
     [Fact]
@@ -176,6 +182,13 @@ public class AudioAndToolTests
         Game.Seconds(1.1f);
         Assert.False(b.isPlaying);
         Assert.Equal(new[] { "chime", "music-a", "music-b" }, Game.sounds);
+
+        Send("AudioEvents", "music-b");
+        Send("AudioEvents", "stop-music");
+        Send("AudioEvents", "music-b");
+        Game.Seconds(2.1f);
+        Assert.False(b.isPlaying);
+        Assert.Equal(0.6f, Assert.Single(manager.audioPool, audio => audio.IsPlaying()).GetActiveAudioSource().volume, 0.001f);
     }
 
     [Fact]
@@ -368,7 +381,9 @@ public class AudioAndToolTests
         Assert.Same(second, hum.audioSource);
         Assert.Same(first, hum.audioSource2);
         Assert.Equal(0.7f, second.volume, 0.001f);
-        Game.Seconds(0.2f);
+        Game.Seconds(0.1f);
+        Assert.InRange(first.volume, 0.1f, 0.25f);
+        Game.Seconds(0.1f);
         Assert.False(first.isPlaying);
         Assert.False(first.enabled);
         Assert.True(hum.IsPlaying);
