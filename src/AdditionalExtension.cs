@@ -1018,8 +1018,8 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			// result is taken from element 0, so this comparison needs scripts[0] to be non-null.
-			if (scripts[i].position.y > result.position.y)
+			// A null first element leaves result unset until the first valid one.
+			if (result == null || scripts[i].position.y > result.position.y)
 			{
 				result = scripts[i];
 			}
@@ -1046,7 +1046,7 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			if (scripts[i].position.y < result.position.y)
+			if (result == null || scripts[i].position.y < result.position.y)
 			{
 				result = scripts[i];
 			}
@@ -1074,7 +1074,7 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			if (scripts[i].position.y > result.position.y)
+			if (result == null || scripts[i].position.y > result.position.y)
 			{
 				result = scripts[i];
 				index = i;
@@ -1103,7 +1103,7 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			if (scripts[i].position.y < result.position.y)
+			if (result == null || scripts[i].position.y < result.position.y)
 			{
 				result = scripts[i];
 				index = i;
@@ -1140,7 +1140,7 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			if (syncList[i].y > curentMaxHet)
+			if (result == null || syncList[i].y > curentMaxHet)
 			{
 				result = scripts[i];
 				curentMaxHet = syncList[i].y;
@@ -1172,7 +1172,7 @@ public static class AdditionalExtension
 		{
 			if (scripts[i] == null)
 				continue;
-			if (syncList[i].y < curentMaxHet)
+			if (result == null || syncList[i].y < curentMaxHet)
 			{
 				result = scripts[i];
 				curentMaxHet = syncList[i].y;

@@ -102,6 +102,15 @@ public class ExtensionTests
         int index = 0;
         Assert.Same(b, list.MaxY(new List<Vector3> { Vector3.zero, Vector3.up * 5, Vector3.up * 2 }, ref index));
         Assert.Equal(1, index);
+        var nullFirst = new List<Transform> { null, low, a };
+        Assert.Same(a, nullFirst.MaxY());
+        Assert.Same(low, nullFirst.MinY());
+        Assert.Same(a, nullFirst.MaxY(ref index));
+        Assert.Equal(2, index);
+        Assert.Same(low, nullFirst.MinY(ref index));
+        Assert.Equal(1, index);
+        Assert.Same(low, nullFirst.MaxY(new List<Vector3> { Vector3.zero, Vector3.down, Vector3.down * 2 }, ref index));
+        Assert.Same(a, nullFirst.MinY(new List<Vector3> { Vector3.zero, Vector3.up * 2, Vector3.up }, ref index));
 
         var selection = new List<Vector3> { new Vector3(0, 1, 0), new Vector3(1, 4, 0), new Vector3(2, 1, 0) };
         var curve = new List<Vector3> { Vector3.zero, new Vector3(0, 2, 0) };
