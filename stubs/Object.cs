@@ -100,7 +100,6 @@ namespace UnityEngine
 			map[source] = copy;
 			copy.activeSelfRaw = source.activeSelf;
 			copy.layer = source.layer;
-			copy.tag = source.tag;
 			Transform st = source.transform, ct = copy.transform;
 			map[st] = ct;
 			ct.localPosition = st.localPosition;

@@ -578,7 +578,6 @@ public class PlayerJobTests
         Place(P(1), entry);
         Game.Frames(2);
         Near(entry, P(1).transform.position);
-        Place(P(1), new Vector3(0, 0, -12));
 
         Place(other, new Vector3(10, 0, -15));
         var spherizator = Game.Find<Spherizator>("Spherizator");
