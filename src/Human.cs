@@ -104,13 +104,17 @@ public class Human : Character_Base
 
     /// <summary>
     /// OnEnable runs before Start on the first activation, when the lists are still empty; on later
-    /// re-enables this restarts the routine from go_to_tv and turns the agent back on in case
-    /// look_tv or sleep left it off.
+    /// re-enables this ends a chase left open, restarts the routine from go_to_tv and turns the
+    /// agent back on in case look_tv or sleep left it off.
     /// </summary>
     void OnEnable()
     {
         if (passive != null)
         {
+            if (currentTarget != null)
+            {
+                ChaseFinish();
+            }
             nmAgent.enabled = true;
             passive.ResetAll();
             current_behaviour = passive;
@@ -348,7 +352,7 @@ public class Human : Character_Base
         run_to_target.process_func = delegate 
         {
             // The null and enabled checks are needed because ChaseFinish clears currentTarget
-            // while this list may still be running.
+            // while this list may still be running; a target disabled meanwhile ends the chase.
             if (currentTarget != null)
             {
                 if (currentTarget.enabled)
@@ -387,6 +391,10 @@ public class Human : Character_Base
                             walker.StartMovement(currentTarget.transform.position);
                         }
                     }
+                }
+                else
+                {
+                    ChaseFinish();
                 }
             }
         };
@@ -488,6 +496,7 @@ public class Human : Character_Base
         currentTarget = null;
 
         chase.ResetAll();
+        passive.ResetAll();
         current_behaviour = passive;
 
         faceAnimator.SetEye(FaceAnimator.EyeExpressions.Default);

@@ -63,7 +63,10 @@ public class IK_Controller : MonoBehaviour
         {
             if (activeData[i].goal == goal)
             {
-                activeData[i] = new IKData(goal, targetPos, targetRotation, weight);
+                // Changed in place, so a handle kept from an earlier call still removes it.
+                activeData[i].targetPos = targetPos;
+                activeData[i].targetRotation = targetRotation;
+                activeData[i].weight = weight;
                 return activeData[i];
             }
         }
@@ -88,7 +91,10 @@ public class IK_Controller : MonoBehaviour
         {
             if (activeData[i].goal == goal)
             {
-                activeData[i] = new IKData(goal, targetPos, targetRotation, weight);
+                // Changed in place, so a handle kept from an earlier call still removes it.
+                activeData[i].targetPos = targetPos;
+                activeData[i].targetRotation = targetRotation;
+                activeData[i].weight = weight;
                 return activeData[i];
             }
         }

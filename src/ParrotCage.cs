@@ -7,8 +7,8 @@ public class ParrotCage : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision)
     {
-        // Only a moving cage (over 0.5 units/s) frees the parrot; a gentle touch does nothing.
-        if(myRB.linearVelocity.magnitude > 0.5f)
+        // Only a moving cage (over 0.5 units/s) frees the parrot, once; a gentle touch does nothing.
+        if(parrot.caged && myRB.linearVelocity.magnitude > 0.5f)
         {
             parrot.transform.parent = null;
             parrot.caged = false;

@@ -65,7 +65,7 @@ public class RagdollController : MonoBehaviour
             // Force scales with mass, so the push gives the same acceleration whatever the head's
             // mass. The direction is forward and down at 45 degrees.
             headRB.AddForce((transform.forward + Vector3.down).normalized * headRB.mass * 50);
-            headRB.AddRelativeForce((headRB.transform.right).normalized * headRB.mass * 50);
+            headRB.AddRelativeForce(Vector3.right * headRB.mass * 50);
         }
     }
 

@@ -388,6 +388,23 @@ public class AnimalJobTests
         player.GetComponent<AlertTarget>().enabled = false;
         Until(() => face.eye == FaceAnimator.EyeExpressions.Default, 1);
         Assert.False(human.activeGun.gameObject.activeSelf);
+
+        // Disabled while it runs after the target, and caged (disabled) mid-chase and let go.
+        PlaceP1(new Vector3(10, 0, -12)).GetComponent<AlertTarget>().enabled = true;
+        Game.Seconds(0.5f);
+        player = BeforeHumanAtTv(human, 5.5f);
+        Until(() => walker.targetPoint == player.transform.position && !walker.DestinationIsReached(), 2);
+        player.GetComponent<AlertTarget>().enabled = false;
+        Until(() => face.eye == FaceAnimator.EyeExpressions.Default, 1);
+        PlaceP1(new Vector3(10, 0, -12)).GetComponent<AlertTarget>().enabled = true;
+        Game.Seconds(0.5f);
+        player = BeforeHumanAtTv(human, 4);
+        Until(() => face.eye == FaceAnimator.EyeExpressions.Angry, 1);
+        human.enabled = false;
+        Game.Frames(2);
+        human.enabled = true;
+        Assert.False(human.activeGun.gameObject.activeSelf);
+        Until(() => face.eye == FaceAnimator.EyeExpressions.Angry, 5);
     }
 
     [Fact]
