@@ -125,7 +125,11 @@ public class Magnet : Weapon_Base
                     magnetProcessPS.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
                 }
 
-                magnetProcessPS.Play();
+                // The effect shows only on a body the magnet holds.
+                if (currentTarget != null)
+                {
+                    magnetProcessPS.Play();
+                }
                 magnetProcessPS.gameObject.transform.position = hit.point;
             }
             else

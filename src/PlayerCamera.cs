@@ -70,7 +70,7 @@ public class PlayerCamera : MonoBehaviour
 
         if(aimMode)
         {
-            if(aim_lock && camera.transform.position != aimCamera.transform.position && camera.transform.rotation != aimCamera.transform.rotation)
+            if(aim_lock && (camera.transform.position != aimCamera.transform.position || camera.transform.rotation != aimCamera.transform.rotation))
             {
                 return;
             }

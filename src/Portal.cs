@@ -9,6 +9,7 @@ public class Portal : MonoBehaviour
 
     private InputAction jumpAction;
     private bool pressed;
+    private SphereCage arrived;
 
     void Start()
     {
@@ -35,11 +36,12 @@ public class Portal : MonoBehaviour
             pressed = false;
             AudioManager2.main.PlayAudioInWorld("portal", AudioType.World, transform.position);
         }
-        else if(autoTeleportSphereCages && other.TryGetComponent<SphereCage>(out SphereCage sphereCage))
+        else if(autoTeleportSphereCages && other.TryGetComponent<SphereCage>(out SphereCage sphereCage) && sphereCage != arrived)
         {
             // Puts the sphere one radius above the exit so it does not overlap the floor; it then
-            // never expires.
+            // never expires. The exit does not send it back until it has left that portal.
             sphereCage.transform.position = connect.transform.position + Vector3.up * sphereCage.character.radius;
+            connect.arrived = sphereCage;
             sphereCage.infinityLife = true;
             AudioManager2.main.PlayAudioInWorld("portal", AudioType.World, transform.position);
         }
@@ -47,7 +49,12 @@ public class Portal : MonoBehaviour
 
     public void OnTriggerExit(Collider other)
     {
-        // A press latched for a player who walks out is not kept for a later entry.
+        // A press latched for a player who walks out is not kept for a later entry, and a cage that
+        // came out here may be sent back once it has left.
         pressed = false;
+        if(arrived != null && other.gameObject == arrived.gameObject)
+        {
+            arrived = null;
+        }
     }
 }

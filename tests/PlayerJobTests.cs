@@ -584,10 +584,11 @@ public class PlayerJobTests
         var cage = Pooler.Instance.GetObject(spherizator.sphereSagePrefab.gameObject).GetComponent<SphereCage>();
         cage.SpherizeCharacter(other);
         cage.transform.position = entry + Vector3.up;
-        Game.Frames(2);
+        Game.Find<Portal>("PortalB").autoTeleportSphereCages = true;
+        Game.Frames(4);
         Near(exit + Vector3.up * other.radius, cage.transform.position);
         Assert.True(cage.infinityLife);
-        Assert.Contains("portal", Game.sounds);
+        Assert.Single(Game.sounds.FindAll(sound => sound == "portal"));
         Game.Seconds(cage.lifeTimeSec + 0.5f);
         Assert.True(cage.gameObject.activeSelf);
         Assert.Same(cage.transform, other.transform.parent);
