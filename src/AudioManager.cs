@@ -56,9 +56,9 @@ public class AudioManager : MonoBehaviour
     {
         if (Instance != null)
         {
-            // StartTimer returns without starting anything when delay is zero or negative, so this
-            // overload plays nothing then.
-            Instance.StartTimer(delay, () => Instance.PlayAudioByID(_id));
+            // StartTimer starts nothing when delay is zero or negative, so such a sound plays at once.
+            if (delay <= 0) { Instance.PlayAudioByID(_id); }
+            else { Instance.StartTimer(delay, () => Instance.PlayAudioByID(_id)); }
         }
     }
 
@@ -72,7 +72,8 @@ public class AudioManager : MonoBehaviour
     {
         if (Instance != null)
         {
-            Instance.StartTimer(delay, () => Instance.PlayAudioInPoint(_id, point));
+            if (delay <= 0) { Instance.PlayAudioInPoint(_id, point); }
+            else { Instance.StartTimer(delay, () => Instance.PlayAudioInPoint(_id, point)); }
         }
     }
 

@@ -75,14 +75,16 @@ public class AudioTemplate : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops first so a reused template cannot keep playing its previous clip. Requires
-    /// AudioManager2.main and reparents the template under it.
+    /// Stops first and drops a pause, so a reused template cannot keep playing its previous clip
+    /// and its Play starts the new one. Requires AudioManager2.main and reparents the template
+    /// under it.
     /// </summary>
     public virtual void Setup(AudioData _data, float multiplier)
     {
         this.audioSource.Stop();
         this.audioSource.playOnAwake = false;
         this.settingVolumeMultiplier = multiplier;
+        this.paused = false;
         this.original = _data;
         this.flexibleVolumeMultiplier = 1f;
         if (_data.randomData != null)
@@ -242,7 +244,8 @@ public class AudioTemplate : MonoBehaviour
         {
             return;
         }
-        if (this.original.collapse)
+        // With a fade, the fade block below already counts lifeTime once.
+        if (this.original.collapse && this.fadeTimeSec <= 0f)
         {
             this.lifeTime += deltaTime;
         }

@@ -45,6 +45,7 @@ public class AudioTemplate_Loop : AudioTemplate
         this.audioSource2.Stop();
         this.audioSource2.playOnAwake = false;
         this.audioSource2.enabled = false;
+        this.paused = false;
         this.settingVolumeMultiplier = multiplier;
         this.original = _data;
         this.startMix = false;
@@ -112,7 +113,7 @@ public class AudioTemplate_Loop : AudioTemplate
             return;
         }
         this.settingVolumeMultiplier = multiplier;
-        this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier;
+        this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier * this.flexibleVolumeMultiplier;
         this.audioSource2.volume = this.audioSource.volume;
     }
 

@@ -333,6 +333,7 @@ public class AudioAndToolTests
 
         AudioManager2.main.NextMusicTrack(false);
         Assert.Equal(0, music.audioSource.volume);
+        music.original.collapse = true;
         Game.Seconds(9.5f);
         Assert.True(music.IsPlaying);
         Assert.Equal(0.25f, music.audioSource.volume, 0.03f);
@@ -360,6 +361,13 @@ public class AudioAndToolTests
         Game.Frames(1);
         Assert.Equal(time + 0.5f + 1 / 60f, music.audioSource.time, 0.02f);
         Assert.Single(Game.sounds, s => s.StartsWith("music-"));
+
+        // Paused and put away, the template is set up anew for the next track and plays it.
+        music.Pause();
+        music.gameObject.SetActive(false);
+        AudioManager2.main.NextMusicTrack(false);
+        Game.Frames(2);
+        Assert.True(music.IsPlaying);
     }
 
     [Fact]
@@ -399,6 +407,14 @@ public class AudioAndToolTests
         Game.Seconds(0.3f);
         Assert.False(first.isPlaying || second.isPlaying);
         Assert.Null(hum.original);
+
+        hum = (AudioTemplate_Loop)AudioManager2.main.PlayAudio("magnet", AudioType.World);
+        Game.Frames(2);
+        hum.Pause();
+        hum.gameObject.SetActive(false);
+        Assert.Same(hum, AudioManager2.main.PlayAudio("magnet", AudioType.World));
+        Game.Frames(2);
+        Assert.True(hum.audioSource.isPlaying);
     }
 
     [Fact]
