@@ -221,7 +221,8 @@ public static class AdditionalExtension
 	/// </summary>
 	public static Transform NearestTransformXZ(this Vector3 point, List<Transform> transforms)
 	{
-		// This starting value is overwritten whenever element 0 is usable.
+		// This starting value is overwritten whenever element 0 is usable; after a null element 0
+		// the first usable one is taken whatever its distance.
 		float square_min_distance = 100;
 		Transform result = null;
 		if (transforms.Count > 0)
@@ -244,7 +245,7 @@ public static class AdditionalExtension
 			float current = point.SqrDistanceXZ(transforms[i].position);
 			// The comparison is strict, so when two items are equally close the earlier index
 			// wins.
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = transforms[i];
@@ -419,7 +420,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistanceXZ(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i].transform;
@@ -450,7 +451,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistanceXZ(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -480,7 +481,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistanceXZ(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -511,7 +512,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistanceXZ(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i].transform;
@@ -548,7 +549,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistanceXZ(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -586,7 +587,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -617,7 +618,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -650,7 +651,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -683,7 +684,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -763,7 +764,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -795,7 +796,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -828,7 +829,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -859,7 +860,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -892,7 +893,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -923,7 +924,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -956,7 +957,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -987,7 +988,7 @@ public static class AdditionalExtension
 			if (scripts[i] == null)
 				continue;
 			float current = point.SqrDistance(scripts[i].transform.position);
-			if (current < square_min_distance)
+			if (current < square_min_distance || result == null)
 			{
 				square_min_distance = current;
 				result = scripts[i];
@@ -1502,9 +1503,9 @@ public static class AdditionalExtension
 
 	public static string ADLabel(int count)
 	{
-		// 5 to 20 always take "реклам", which covers 11 to 14 whose last digit would otherwise
-		// choose the wrong form.
-		if (count >= 5 && count <= 20)
+		// 5 to 20 of each hundred always take "реклам", which covers 11 to 14 and 111 to 114 whose
+		// last digit would otherwise choose the wrong form.
+		if (count % 100 >= 5 && count % 100 <= 20)
 			return "реклам";
 		// Picks the form from the last digit: 21 gives "реклама", 23 gives "рекламы", 25 gives
 		// "реклам".

@@ -344,8 +344,9 @@ public class Pooler : MonoBehaviour
                 {
                     var o = FreedObject[i];
 
-                    // Destroyed entries are skipped here and removed later by ClearNullReferences.
-                    if (o != null)
+                    // Destroyed entries are skipped here and removed later by ClearNullReferences;
+                    // one still active under a parent that was put away is still in use.
+                    if (o != null && !o.gameObject.activeSelf)
                     {
                         o.gameObject.SetActive(true);
                         o.free = false;

@@ -31,8 +31,9 @@ public class PoolingObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Each deactivation returns this object to its pool's free list, unless DisableNoFree asked
-    /// otherwise.
+    /// Each deactivation returns this object to its pool's free list, once, unless DisableNoFree
+    /// asked otherwise. Put away with its parent it stays active itself, and the pool hands it out
+    /// only once it is turned off.
     /// </summary>
     private void OnDisable()
     {
@@ -40,7 +41,7 @@ public class PoolingObject : MonoBehaviour
         StopAllCoroutines();
         if (!dontAddToFreed)
         {
-            if (MyPool != null)
+            if (MyPool != null && !MyPool.FreedObject.Contains(this))
             {
                 MyPool.FreedObject.Add(this);
             }

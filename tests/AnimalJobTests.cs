@@ -736,5 +736,18 @@ public class AnimalJobTests
         Assert.True(fx.activeSelf);
         Assert.InRange(Until(() => !fx.activeSelf, 1), 0.55f, 0.65f);
         Assert.Same(c.transform.parent, fx.transform.parent);
+
+        // Its bone put away and back while it runs: freed once at its end, handed to no one before.
+        Assert.Same(fx, pooler.CreateEffect(prefab, bone.position, bone, 1));
+        bone.gameObject.SetActive(false);
+        bone.gameObject.SetActive(true);
+        Until(() => !fx.activeSelf, 3);
+        Assert.Same(fx, pooler.GetObject(prefab).gameObject);
+        Assert.NotSame(fx, pooler.GetObject(prefab).gameObject);
+        fx.SetActive(false);
+        Assert.Same(fx, pooler.CreateEffect(prefab, bone.position, bone, 1));
+        bone.gameObject.SetActive(false);
+        bone.gameObject.SetActive(true);
+        Assert.NotSame(fx, pooler.GetObject(prefab).gameObject);
     }
 }

@@ -73,6 +73,7 @@ public class ExtensionTests
         Assert.Same(east, Vector3.zero.NearestTransformXZ(new List<Transform> { east, west, north }));
         Assert.Same(west, Vector3.zero.NearestTransformXZ(new List<Transform> { north, west, null, east }));
         Assert.Null(Vector3.zero.NearestTransformXZ(new List<Transform>()));
+        Assert.Same(far, Vector3.zero.NearestTransformXZ(new List<Transform> { null, far }));
 
         Assert.Same(high, Vector3.zero.NearestTransformXZ(new List<Transform> { east, high }));
         Assert.Same(east, Vector3.zero.NearestTransform(new List<Transform> { high, east }));
