@@ -18,36 +18,36 @@ public class Bullet : MonoBehaviour
         // Only layers in obstaclesLayer stop the bullet, characters included.
         if (Physics.Raycast(base.transform.position, this.vector, out raycastHit, this.speed * Time.deltaTime, this.obstaclesLayer))
         {
-            Character_Base component;
-            if (raycastHit.collider.gameObject.TryGetComponent<Character_Base>(out component))
+            Character_Base character;
+            if (raycastHit.collider.gameObject.TryGetComponent<Character_Base>(out character))
             {
-                component.Hit(this.damage, raycastHit.point, this.vector);
+                character.Hit(this.damage, raycastHit.point, this.vector);
                 if (this.hitPrefab != null)
                 {
-                    GameObject gameObject = Pooler.Instance.CreateEffect(this.hitPrefab, 5f, null);
+                    GameObject hitEffect = Pooler.Instance.CreateEffect(this.hitPrefab, 5f, null);
                     // Placed 0.02 units back along the flight direction so the effect does not
                     // sink into the surface. It faces the hit normal and is parented to the struck
                     // collider so it moves with it; each effect lasts 5 s.
-                    gameObject.transform.position = raycastHit.point - this.vector * 0.02f;
-                    gameObject.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
-                    gameObject.transform.parent = raycastHit.collider.transform;
+                    hitEffect.transform.position = raycastHit.point - this.vector * 0.02f;
+                    hitEffect.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
+                    hitEffect.transform.parent = raycastHit.collider.transform;
                 }
             }
             else
             {
                 if (this.decalPrefab != null)
                 {
-                    GameObject gameObject2 = Pooler.Instance.CreateEffect(this.decalPrefab, 5f, null);
-                    gameObject2.transform.position = raycastHit.point - this.vector * 0.02f;
-                    gameObject2.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
-                    gameObject2.transform.parent = raycastHit.collider.transform;
+                    GameObject decal = Pooler.Instance.CreateEffect(this.decalPrefab, 5f, null);
+                    decal.transform.position = raycastHit.point - this.vector * 0.02f;
+                    decal.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
+                    decal.transform.parent = raycastHit.collider.transform;
                 }
                 if (this.hitPrefab != null)
                 {
-                    GameObject gameObject3 = Pooler.Instance.CreateEffect(this.hitPrefab, 5f, null);
-                    gameObject3.transform.position = raycastHit.point - this.vector * 0.02f;
-                    gameObject3.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
-                    gameObject3.transform.parent = raycastHit.collider.transform;
+                    GameObject hitEffect = Pooler.Instance.CreateEffect(this.hitPrefab, 5f, null);
+                    hitEffect.transform.position = raycastHit.point - this.vector * 0.02f;
+                    hitEffect.transform.rotation = Quaternion.LookRotation(raycastHit.normal);
+                    hitEffect.transform.parent = raycastHit.collider.transform;
                 }
                 Rigidbody rigidbody;
                 if (raycastHit.collider.TryGetComponent<Rigidbody>(out rigidbody))

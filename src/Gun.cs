@@ -34,11 +34,11 @@ public class Gun : MonoBehaviour
             return;
         }
 
-        Bullet sphere = Pooler.Instance.GetObject(bulletPrefab.gameObject).GetComponent<Bullet>();
-        sphere.transform.position = muzzlePoint.position;
+        Bullet bullet = Pooler.Instance.GetObject(bulletPrefab.gameObject).GetComponent<Bullet>();
+        bullet.transform.position = muzzlePoint.position;
         // The bullet takes the muzzle's forward direction and position each shot, since a pooled
         // bullet keeps values from its previous use.
-        sphere.vector = muzzlePoint.forward.normalized;
+        bullet.vector = muzzlePoint.forward.normalized;
         muzzleShootPS.Play();
         // The next shot is blocked for cooldownSec seconds, counted down in Update.
         cooldownTimer = cooldownSec;
