@@ -10,24 +10,21 @@ public static class TaskStep_Extension
     /// </summary>
     public static int Process(this List<TaskStep> list, UnityAction finish_action = null)
     {
-        int num = 0;
-        using (List<TaskStep>.Enumerator enumerator = list.GetEnumerator())
+        int index = 0;
+        foreach (TaskStep taskStep in list)
         {
-            while (enumerator.MoveNext())
+            if (!taskStep.complete)
             {
-                if (!enumerator.Current.complete)
-                {
-                    enumerator.Current.Process();
-                    return num;
-                }
-                num++;
+                taskStep.Process();
+                return index;
             }
+            index++;
         }
         if (finish_action != null)
         {
             finish_action();
         }
-        return num;
+        return index;
     }
 
     public static void ResetAll(this List<TaskStep> list)
@@ -43,14 +40,11 @@ public static class TaskStep_Extension
     /// </summary>
     public static bool AllReady(this List<TaskStep> list)
     {
-        using (List<TaskStep>.Enumerator enumerator = list.GetEnumerator())
+        foreach (TaskStep taskStep in list)
         {
-            while (enumerator.MoveNext())
+            if (!taskStep.complete)
             {
-                if (!enumerator.Current.complete)
-                {
-                    return false;
-                }
+                return false;
             }
         }
         return true;
