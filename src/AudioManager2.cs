@@ -116,7 +116,6 @@ public class AudioManager2 : MonoBehaviour
             {
                 if (aList[j].ID == id)
                 {
-                    AudioData data = aList[j];
                     AudioType type = audioSet[i].type;
                     // Plays by the type of the first group found holding this id.
                     return PlayAudio(id, type);

@@ -61,9 +61,9 @@ public class AudioObject : MonoBehaviour
         {
             this.audioSource.gameObject.SetActive(false);
         }
-        foreach (AudioSource audioSource in this.randomList)
+        foreach (AudioSource randomSource in this.randomList)
         {
-            audioSource.gameObject.SetActive(false);
+            randomSource.gameObject.SetActive(false);
         }
     }
 
@@ -247,7 +247,6 @@ public class AudioObject : MonoBehaviour
             this.activeSource.Stop();
         }
         this.smoothVolumeControl = null;
-        yield break;
     }
 
     public bool VolumeControlIsActive()

@@ -15,7 +15,7 @@ public class AudioTemplate : MonoBehaviour
     {
         get
         {
-            return AdditionalExtension.IsVisible(base.gameObject) && (this.audioSource.isPlaying && !this.paused || this.audioSource.loop);
+            return base.gameObject.IsVisible() && (this.audioSource.isPlaying && !this.paused || this.audioSource.loop);
         }
     }
 
@@ -46,9 +46,9 @@ public class AudioTemplate : MonoBehaviour
         }
         set
         {
-            float value2 = this.flexibleVolumeMultiplier;
+            float oldValue = this.flexibleVolumeMultiplier;
             this.flexibleVolumeMultiplier = value;
-            this.OnChangeFlexibleVolume(value2);
+            this.OnChangeFlexibleVolume(oldValue);
         }
     }
 
@@ -158,11 +158,11 @@ public class AudioTemplate : MonoBehaviour
             this.audioSource.UnPause();
             return;
         }
-        bool flag = false;
-        if (!AdditionalExtension.IsVisible(base.gameObject))
+        bool activated = false;
+        if (!base.gameObject.IsVisible())
         {
             base.gameObject.SetActive(true);
-            flag = true;
+            activated = true;
         }
         if (this.fadeTimeSec > 0f)
         {
@@ -173,9 +173,9 @@ public class AudioTemplate : MonoBehaviour
         this.audioSource.enabled = true;
         // When this call activated the object, the Play call is deferred to the end of the frame
         // through the manager.
-        if (flag)
+        if (activated)
         {
-            AdditionalExtension.StartTimerForEndOfFrame(AudioManager2.main, delegate
+            AudioManager2.main.StartTimerForEndOfFrame(delegate
             {
                 this.audioSource.Play();
             });

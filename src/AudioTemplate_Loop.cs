@@ -11,7 +11,7 @@ public class AudioTemplate_Loop : AudioTemplate
         get
         {
             // Unlike the base class, counts a paused template as playing.
-            return AdditionalExtension.IsVisible(base.gameObject) && (this.audioSource.isPlaying || this.audioSource2.isPlaying || this.paused || this.audioSource.loop);
+            return base.gameObject.IsVisible() && (this.audioSource.isPlaying || this.audioSource2.isPlaying || this.paused || this.audioSource.loop);
         }
     }
 
@@ -136,11 +136,11 @@ public class AudioTemplate_Loop : AudioTemplate
             }
             return;
         }
-        bool flag = false;
-        if (!AdditionalExtension.IsVisible(base.gameObject))
+        bool activated = false;
+        if (!base.gameObject.IsVisible())
         {
             base.gameObject.SetActive(true);
-            flag = true;
+            activated = true;
         }
         this.lifeTime = 0f;
         this.fadeTimer = 0f;
@@ -148,9 +148,9 @@ public class AudioTemplate_Loop : AudioTemplate
         this.audioSource.enabled = true;
         this.audioSource2.enabled = false;
         this.mixTimer = 0f;
-        if (flag)
+        if (activated)
         {
-            AdditionalExtension.StartTimerForEndOfFrame(AudioManager2.main, delegate
+            AudioManager2.main.StartTimerForEndOfFrame(delegate
             {
                 this.audioSource.Play();
             });
@@ -239,16 +239,15 @@ public class AudioTemplate_Loop : AudioTemplate
         this.lifeTime = this.audioSource.time;
         // Overlap is 20% of the clip. Example: for an 8 s clip the window starts at 6.4 s and the
         // swap happens at 7.2 s.
-        float num = 0.2f;
-        float num2 = this.original.clip.length * num;
-        float num3 = 1f;
+        float mixWindow = this.original.clip.length * 0.2f;
+        float fadeOut = 1f;
         if (this.stopOnFade)
         {
             this.fadeTimer += deltaTime;
             if (this.fadeTimer < this.fadeTimeSec)
             {
-                num3 = 1f - this.fadeTimer / this.fadeTimeSec;
-                this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier * this.flexibleVolumeMultiplier * num3;
+                fadeOut = 1f - this.fadeTimer / this.fadeTimeSec;
+                this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier * this.flexibleVolumeMultiplier * fadeOut;
             }
             else
             {
@@ -258,11 +257,11 @@ public class AudioTemplate_Loop : AudioTemplate
         }
         // After the swap the window is read from the outgoing source, so it keeps ramping down.
         float windowTime = this.audioSource2.enabled && !this.startMix ? this.audioSource2.time : this.lifeTime;
-        if (windowTime >= this.original.clip.length - num2)
+        if (windowTime >= this.original.clip.length - mixWindow)
         {
-            float num4 = num2 * 0.5f;
+            float halfWindow = mixWindow * 0.5f;
             this.mixTimer += deltaTime;
-            if (windowTime < this.original.clip.length - num4)
+            if (windowTime < this.original.clip.length - halfWindow)
             {
                 if (!this.startMix)
                 {
@@ -279,10 +278,10 @@ public class AudioTemplate_Loop : AudioTemplate
                 }
                 else
                 {
-                    this.audioSource2.volume = this.original.volume * this.settingVolumeMultiplier * (this.mixTimer / num4) * this.flexibleVolumeMultiplier;
+                    this.audioSource2.volume = this.original.volume * this.settingVolumeMultiplier * (this.mixTimer / halfWindow) * this.flexibleVolumeMultiplier;
                     if (this.stopOnFade)
                     {
-                        this.audioSource2.volume *= num3;
+                        this.audioSource2.volume *= fadeOut;
                     }
                 }
             }
@@ -293,15 +292,15 @@ public class AudioTemplate_Loop : AudioTemplate
                 if (this.startMix)
                 {
                     this.startMix = false;
-                    AudioSource audioSource = this.audioSource;
+                    AudioSource previousSource = this.audioSource;
                     this.audioSource = this.audioSource2;
-                    this.audioSource2 = audioSource;
-                    this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier * this.flexibleVolumeMultiplier * num3;
+                    this.audioSource2 = previousSource;
+                    this.audioSource.volume = this.original.volume * this.settingVolumeMultiplier * this.flexibleVolumeMultiplier * fadeOut;
                 }
-                this.audioSource2.volume = this.original.volume * this.settingVolumeMultiplier * (1f - (this.mixTimer - num4) / num4) * this.flexibleVolumeMultiplier;
+                this.audioSource2.volume = this.original.volume * this.settingVolumeMultiplier * (1f - (this.mixTimer - halfWindow) / halfWindow) * this.flexibleVolumeMultiplier;
                 if (this.stopOnFade)
                 {
-                    this.audioSource2.volume *= num3;
+                    this.audioSource2.volume *= fadeOut;
                 }
             }
         }
