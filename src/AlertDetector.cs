@@ -80,7 +80,7 @@ public class AlertDetector : MonoBehaviour
         // one, 10 in all.
         int segmentCount = Mathf.FloorToInt(angle / segment);
         int i = segmentCount;
-        if (angle > segment * (float)segmentCount)
+        if (angle > segment * segmentCount)
         {
             i = segmentCount + 1;
         }
@@ -150,11 +150,11 @@ public class AlertDetector : MonoBehaviour
 
         // Closes the remainder wedge; this runs only when angle is not a whole multiple of
         // segment, matching the extra slot counted above.
-        if (angle > (float)segmentCount * segment)
+        if (angle > segmentCount * segment)
         {
-            direction = direction.RotateFromY_Deg(-(angle - (float)segmentCount * segment));
+            direction = direction.RotateFromY_Deg(-(angle - segmentCount * segment));
 
-            forward = forward.RotateFromY_Deg(-(angle - (float)segmentCount * segment));
+            forward = forward.RotateFromY_Deg(-(angle - segmentCount * segment));
 
             if (castObstacles && Physics.Raycast(new Ray(transform.position, direction), out var rayHit, maxDistance, obstaclesMask))
             {
@@ -206,7 +206,7 @@ public class AlertDetector : MonoBehaviour
             if (!currentTargets[i].isActiveAndEnabled && currentTargets.Contains(currentTargets[i]))
             {
                 currentTargets.Remove(currentTargets[i]);
-            };
+            }
         }
 
         //add actual alert targets to alertZone
