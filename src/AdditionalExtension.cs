@@ -266,7 +266,6 @@ public static class AdditionalExtension
 
 		if (points.Count > 0)
 		{
-			_ = points[0];
 			square_min_distance = point.SqrDistanceXZ(points[0]);
 			result = points[0];
 		}
@@ -278,7 +277,6 @@ public static class AdditionalExtension
 
 		for (int i = 1; i < points.Count; i++)
 		{
-			_ = points[i];
 			float current = point.SqrDistanceXZ(points[i]);
 			if (current < square_min_distance)
 			{
@@ -300,7 +298,6 @@ public static class AdditionalExtension
 
 		if (points.Count > 0)
 		{
-			_ = points[0];
 			square_min_distance = point.SqrDistanceXZ(points[0]);
 			result = points[0];
 		}
@@ -312,7 +309,6 @@ public static class AdditionalExtension
 
 		for (int i = 1; i < points.Count; i++)
 		{
-			_ = points[i];
 			float current = point.SqrDistanceXZ(points[i]);
 			if (current < square_min_distance)
 			{
@@ -335,7 +331,6 @@ public static class AdditionalExtension
 
 		if (points.Count > 0)
 		{
-			_ = points[0];
 			square_min_distance = point.SqrDistanceXZ(points[0]);
 			result = points[0];
 		}
@@ -347,7 +342,6 @@ public static class AdditionalExtension
 
 		for (int i = 1; i < points.Count; i++)
 		{
-			_ = points[i];
 			float current = point.SqrDistanceXZ(points[i]);
 			if (current < square_min_distance)
 			{
@@ -370,7 +364,6 @@ public static class AdditionalExtension
 
 		if (points.Count > 0)
 		{
-			_ = points[0];
 			square_min_distance = point.SqrDistanceXZ(points[0]);
 			result = points[0];
 			indexNearest = 0;
@@ -382,7 +375,6 @@ public static class AdditionalExtension
 
 		for (int i = 1; i < points.Count; i++)
 		{
-			_ = points[i];
 			float current = point.SqrDistanceXZ(points[i]);
 			if (current < square_min_distance)
 			{
@@ -1438,9 +1430,9 @@ public static class AdditionalExtension
 			return null;
 		// The coroutine runs on monobeh and is cut off if that object is disabled or destroyed
 		// before the time passes.
-		return monobeh.StartCoroutine(SMP_Check(time, action));
+		return monobeh.StartCoroutine(Timer_Coroutine(time, action));
 	}
-	static IEnumerator SMP_Check(float time, UnityAction action)
+	static IEnumerator Timer_Coroutine(float time, UnityAction action)
 	{
 		// Scaled time: with Time.timeScale at 0 the wait does not end.
 		yield return new WaitForSeconds(time);
@@ -1454,9 +1446,9 @@ public static class AdditionalExtension
 	{
 		if (time <= 0 || action == null)
 			return null;
-		return monobeh.StartCoroutine(SMP_Checkd(time, action));
+		return monobeh.StartCoroutine(RealtimeTimer_Coroutine(time, action));
 	}
-	static IEnumerator SMP_Checkd(float time, UnityAction action)
+	static IEnumerator RealtimeTimer_Coroutine(float time, UnityAction action)
 	{
 		// Unscaled time, so the wait ends even while the game is paused through timeScale.
 		yield return new WaitForSecondsRealtime(time);
@@ -1470,9 +1462,9 @@ public static class AdditionalExtension
 	{
 		if (action == null)
 			return null;
-		return monobeh.StartCoroutine(SMP_Check(action));
+		return monobeh.StartCoroutine(EndOfFrame_Coroutine(action));
 	}
-	static IEnumerator SMP_Check(UnityAction action)
+	static IEnumerator EndOfFrame_Coroutine(UnityAction action)
 	{
 		// The action runs after this frame has finished rendering.
 		yield return new WaitForEndOfFrame();
@@ -1509,10 +1501,10 @@ public static class AdditionalExtension
 			return "реклам";
 		// Picks the form from the last digit: 21 gives "реклама", 23 gives "рекламы", 25 gives
 		// "реклам".
-		int lastdict = count % 10;
-		if (lastdict == 1)
+		int lastDigit = count % 10;
+		if (lastDigit == 1)
 			return "реклама";
-		if (lastdict >= 2 && lastdict <= 4)
+		if (lastDigit >= 2 && lastDigit <= 4)
 			return "рекламы";
 		return "реклам";
 	}
