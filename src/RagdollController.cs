@@ -17,7 +17,7 @@ public class RagdollController : MonoBehaviour
 
     public Transform NearesBoneTo(Vector3 point)
     {
-        return AdditionalExtension.NearestCollider(point, bonesColliders).transform;
+        return point.NearestCollider(bonesColliders).transform;
     }
 
     [ContextMenu("Deactivate")]

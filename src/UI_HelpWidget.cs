@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.Events;
 
 public class UI_HelpWidget : MonoBehaviour
 {
@@ -35,10 +34,10 @@ public class UI_HelpWidget : MonoBehaviour
 
         // The layout rebuild is deferred through StartTimerForEndOfFrame, after the new text is
         // set.
-        this.StartTimerForEndOfFrame(new UnityAction(() => 
+        this.StartTimerForEndOfFrame(() => 
         {
             LayoutRebuilder.ForceRebuildLayoutImmediate(layout.transform as RectTransform);            
-        }));
+        });
     }
 
     public void Show2(string message)
